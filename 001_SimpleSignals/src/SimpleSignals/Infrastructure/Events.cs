@@ -1,0 +1,18 @@
+using SimpleSignals.Vehicles;
+
+using Common.Helpers;
+using Common.IntraSim;
+
+namespace SimpleSignals.Infrastructure
+{
+    public delegate void OnCatenaryEarthingChange(CatenaryGroup group);
+
+    public delegate void OnCatenaryPowerChange(CatenaryGroup group);
+
+    /// <summary>
+    /// Raised with the stack and the track being given back; paired with StackTrackReserved.
+    /// </summary>
+    public delegate void StackTrackReleased(SpawnStack stack, Track track);
+
+    public delegate void StackTrackReserved(SpawnStack stack, Track track);
+}
