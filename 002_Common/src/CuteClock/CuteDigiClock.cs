@@ -69,13 +69,13 @@ namespace CuteClock
         {
             // The canvas draws straight onto the shared resource bitmap, so the base does not come
             // back clean between redraws.
-            this.canvas.Image = Common.CuteDigiClock.Images.clockbase;
+            this.canvas.Image = Common.CuteClock.ClockImages.clockbase;
         }
 
         private void InitBase()
         {
-            this.canvas.Width = Common.CuteDigiClock.Images.clockbase.Width;
-            this.canvas.Height = Common.CuteDigiClock.Images.clockbase.Height;
+            this.canvas.Width = Common.CuteClock.ClockImages.clockbase.Width;
+            this.canvas.Height = Common.CuteClock.ClockImages.clockbase.Height;
 
             this.Width = this.canvas.Width;
             this.Height = this.canvas.Height;
@@ -87,7 +87,7 @@ namespace CuteClock
         {
             using (Graphics g = Graphics.FromImage(this.canvas.Image))
             {
-                g.DrawImageUnscaled(Common.CuteDigiClock.Images.top, new Point(40, 22));
+                g.DrawImageUnscaled(Common.CuteClock.ClockImages.top, new Point(40, 22));
             }
         }
 
@@ -98,7 +98,7 @@ namespace CuteClock
                 g.PageUnit = GraphicsUnit.Pixel;
                 // The minute resource name is always two digits, for example 7 becomes
                 // "digits_07".
-                g.DrawImageUnscaled((Bitmap)Common.CuteDigiClock.Images.ResourceManager.GetObject("digits_" + (p < 10 ? "0" : "") + p.ToString()), new Point(76, 30));
+                g.DrawImageUnscaled((Bitmap)Common.CuteClock.ClockImages.ResourceManager.GetObject("digits_" + (p < 10 ? "0" : "") + p.ToString()), new Point(76, 30));
             }
         }
 
@@ -115,7 +115,7 @@ namespace CuteClock
                 {
                     // A missing or unreadable hour image is swallowed, so only the hour digits are
                     // left out.
-                    g.DrawImageUnscaled((Bitmap)Common.CuteDigiClock.Images.ResourceManager.GetObject(objName), new Point(20, 30));
+                    g.DrawImageUnscaled((Bitmap)Common.CuteClock.ClockImages.ResourceManager.GetObject(objName), new Point(20, 30));
                 }
                 catch (Exception )
                 {

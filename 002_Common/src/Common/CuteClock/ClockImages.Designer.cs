@@ -66,5 +66,17 @@ namespace Common.CuteClock {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+
+        internal static System.Drawing.Bitmap clockbase {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("clockbase", resourceCulture)));
+            }
+        }
+        
+        internal static System.Drawing.Bitmap top {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("top", resourceCulture)));
+            }
+        }
     }
 }

@@ -1,0 +1,17 @@
+namespace Common.svgops.Elements {
+    using System.Collections.Generic;
+    using System.Drawing;
+    
+    public class Polyline : Element {
+        
+        public List<PointF> Points { get; set; }
+        
+        public Polyline(SVGraphic graphic, List<PointF> points) : base(graphic) {
+            this.Points = points;
+        }
+        
+        internal PointF[] ScaledPoints(float scale) {
+            return this.Points.ConvertAll(p => svgops.Math.Scale(this.Graphic, p, scale)).ToArray();
+        }
+    }
+}
