@@ -2,32 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
-using RenviRen.Serialization;
-using RenviRen.Simulation;
-using RenviRen.Interlocking;
+using SimpleSignals.Serialization;
+using SimpleSignals.Simulation;
+using SimpleSignals.Interlocking;
 using System.Windows.Forms;
-using RenviRen.Vehicles;
+using SimpleSignals.Vehicles;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Diagnostics;
 using System.Resources;
-using RenviRen.Infrastructure;
+using SimpleSignals.Infrastructure;
 using Common.Helpers;
 
-namespace RenviRen
+namespace SimpleSignals
 {
-    public delegate void OnTrackOccupationChange(Track track);
-    public delegate void OnFirstTrackOccupy(Signal StartSignal);
-    public delegate void OnNonFirstTrackOccupy(Sim sim, Signal StartSignal, Track occupiedTrack);
-    public delegate void OnTrackOccupy(object sender, EventArgs e);
-    public delegate void OnTrackDeRoute(object sender, EventArgs e);
-    public delegate void OnTrackRoute(object sender, EventArgs e);
-    public delegate void OnTrackDirChange(object sender);
-    public delegate void OnCascadeChange(object sender, CascadeEventArgs args);
     
     public class Track
     {
-        public enum Type { Boundary = 0, Interior = 1, SpawnPoint = 10 }
+        public enum Type { Boundary = 0, Interior = 1, SpawnPoint = 10, CatenaryStation }
         public enum MirrorType { Normal = 0, Reverse = 1, PositionAgnostic = 2 }
         public struct Mirror
         {
@@ -50,8 +42,8 @@ namespace RenviRen
 
         List<Switch> flanks;
         
-        private List<RenviRen.Track.Mirror> mirrors;
-        public List<RenviRen.Track.Mirror> Mirrors
+        private List<SimpleSignals.Track.Mirror> mirrors;
+        public List<SimpleSignals.Track.Mirror> Mirrors
         {
             get { return mirrors; }
         }
@@ -114,7 +106,7 @@ namespace RenviRen
         /// <summary>
         /// This track has a tunnel or bridge linked
         /// </summary>
-        private RenviRen.Simulation.BridgeItem bridge;
+        private SimpleSignals.Simulation.BridgeItem bridge;
 
         /// <summary>
         /// Spawning is disabled in this track.
@@ -250,7 +242,7 @@ namespace RenviRen
                     if (this.HasStack && this.Stack(Direction.Right).RestrictIncoming)
                     {
                         this.Stack(Direction.Right).RouteSettingAllowed = false;
-                        this.Stack(Direction.Right).Button.ButtonState = RenviRen.UI.Buttons.CoopButton.State.Off;
+                        this.Stack(Direction.Right).Button.ButtonState = SimpleSignals.UI.Buttons.CoopButton.State.Off;
                     }
                 }
 
@@ -281,7 +273,7 @@ namespace RenviRen
                     if (this.HasStack && this.Stack(Direction.Left).RestrictIncoming)
                     {
                         this.Stack(Direction.Left).RouteSettingAllowed = false;
-                        this.Stack(Direction.Left).Button.ButtonState = RenviRen.UI.Buttons.CoopButton.State.Off;
+                        this.Stack(Direction.Left).Button.ButtonState = SimpleSignals.UI.Buttons.CoopButton.State.Off;
                     }
                 }
 
@@ -529,7 +521,7 @@ namespace RenviRen
             this.CatenaryPowered = true;
         }
 
-        public RenviRen.Platform Platform
+        public SimpleSignals.Platform Platform
         {
             get { return platform; }
             set { platform = value; }
@@ -564,7 +556,7 @@ namespace RenviRen
             }
         }
 
-        public RenviRen.Simulation.BridgeItem Bridge
+        public SimpleSignals.Simulation.BridgeItem Bridge
         {
             get { return bridge; }
             set { bridge = value; }
@@ -738,7 +730,7 @@ namespace RenviRen
             }
         }
 
-        public RenviRen.Interlocking.Route route;
+        public SimpleSignals.Interlocking.Route route;
         public string[] linksToSwitches;
         public string[] linkstoMirrors;
 
@@ -936,9 +928,9 @@ namespace RenviRen
                 {
                     // Find the start signals using this track.
                     bool isTouched = false;
-                    if (StartSignal != null && StartSignal.SignalAspect == RenviRen.Signal.VisualAspect.TurnedUpActivated)
+                    if (StartSignal != null && StartSignal.SignalAspect == SimpleSignals.Signal.VisualAspect.TurnedUpActivated)
                         isTouched = true;
-                    if (StartSignal != null && StartSignal.SignalAspect == RenviRen.Signal.VisualAspect.TurnedDownProceed)
+                    if (StartSignal != null && StartSignal.SignalAspect == SimpleSignals.Signal.VisualAspect.TurnedDownProceed)
                         isTouched = true;
 
                     // Recursividy break the unbroken routes.
@@ -1079,11 +1071,11 @@ namespace RenviRen
             // After occupying a track, it may be that the next track also needs to be auto-released because there is a batch-release token.
             if (left != null && left.AttachedRoute != null && left.AttachedRoute.ChainedRoute == true && left.AttachedRoute.Items[0].AsTrack.Occupied == false)
             {
-                RenviRen.Interlocking.Interlocking.RevokeChainedRoute(simulation, left.AttachedRoute);
+                SimpleSignals.Interlocking.Interlocking.RevokeChainedRoute(simulation, left.AttachedRoute);
             }
             if (right != null && right.AttachedRoute != null && right.AttachedRoute.ChainedRoute == true && right.AttachedRoute.Items[0].AsTrack.Occupied == false)
             {
-                RenviRen.Interlocking.Interlocking.RevokeChainedRoute(simulation, right.AttachedRoute);
+                SimpleSignals.Interlocking.Interlocking.RevokeChainedRoute(simulation, right.AttachedRoute);
             }
         }
 
@@ -1160,24 +1152,24 @@ namespace RenviRen
         Track rightTrack;
         public Track Right { get { return rightTrack; } set { rightTrack = value; } }
 
-        RenviRen.Vehicles.Direction routeDirection;
-        RenviRen.Vehicles.Direction RouteDirection { get { return routeDirection; } set { routeDirection = value; } }
-        public bool HasNext(RenviRen.Vehicles.Direction Direction)
+        SimpleSignals.Vehicles.Direction routeDirection;
+        SimpleSignals.Vehicles.Direction RouteDirection { get { return routeDirection; } set { routeDirection = value; } }
+        public bool HasNext(SimpleSignals.Vehicles.Direction Direction)
         {
-            if (Direction == RenviRen.Vehicles.Direction.Left) return Left != null;
+            if (Direction == SimpleSignals.Vehicles.Direction.Left) return Left != null;
             else
                 return Right != null;
         }
-        public Track Next(RenviRen.Vehicles.Direction Direction)
+        public Track Next(SimpleSignals.Vehicles.Direction Direction)
         {
-            if (Direction == RenviRen.Vehicles.Direction.Left) return Left;
+            if (Direction == SimpleSignals.Vehicles.Direction.Left) return Left;
             else
                 return Right;
         }
-        public Track GetNext(RenviRen.Vehicles.Direction Direction, Consist consist)
+        public Track GetNext(SimpleSignals.Vehicles.Direction Direction, Consist consist)
         {
             Track result = null;
-            SpawnStack stack = Stack(Direction == RenviRen.Vehicles.Direction.Left ? RenviRen.Direction.Left : RenviRen.Direction.Right);
+            SpawnStack stack = Stack(Direction == SimpleSignals.Vehicles.Direction.Left ? SimpleSignals.Direction.Left : SimpleSignals.Direction.Right);
 
             if (stack != null)
             {
@@ -1187,21 +1179,21 @@ namespace RenviRen
 
             return result;
         }
-        public void SetNext(Track next, RenviRen.Vehicles.Direction Direction)
+        public void SetNext(Track next, SimpleSignals.Vehicles.Direction Direction)
         {
-            if (Direction == RenviRen.Vehicles.Direction.Right)
+            if (Direction == SimpleSignals.Vehicles.Direction.Right)
             {
                 if (next != null)
                     next.Left = this;
                 Right = next;
-                RouteDirection = RenviRen.Vehicles.Direction.Right;
+                RouteDirection = SimpleSignals.Vehicles.Direction.Right;
             }
             else
             {
                 if (next != null)
                     next.Right = this;
                 Left = next;
-                RouteDirection = RenviRen.Vehicles.Direction.Left;
+                RouteDirection = SimpleSignals.Vehicles.Direction.Left;
             }
         }
 
@@ -1390,14 +1382,14 @@ namespace RenviRen
                 {
                     if (this.Stack(Direction.Left).RestrictIncoming)
                     {
-                        this.Stack(Direction.Left).Button.ButtonState = RenviRen.UI.Buttons.CoopButton.State.Off;
+                        this.Stack(Direction.Left).Button.ButtonState = SimpleSignals.UI.Buttons.CoopButton.State.Off;
                     }
                 }
                 else
                 {
                     if (this.Stack(Direction.Right).RestrictIncoming)
                     {
-                        this.Stack(Direction.Right).Button.ButtonState = RenviRen.UI.Buttons.CoopButton.State.Off;
+                        this.Stack(Direction.Right).Button.ButtonState = SimpleSignals.UI.Buttons.CoopButton.State.Off;
                     }
                 }
             }
@@ -1462,17 +1454,17 @@ namespace RenviRen
         #region screen events
         bool edit;
 
-        internal Signal Signal(RenviRen.Vehicles.Direction CurrentDirection)
+        internal Signal Signal(SimpleSignals.Vehicles.Direction CurrentDirection)
         {
             Signal result = null;
 
             switch (CurrentDirection)
             {
-                case RenviRen.Vehicles.Direction.Left:
+                case SimpleSignals.Vehicles.Direction.Left:
                     result = LeftSignal;
                     break;
 
-                case RenviRen.Vehicles.Direction.Right:
+                case SimpleSignals.Vehicles.Direction.Right:
                     result = RightSignal;
                     break;
             }
@@ -1480,17 +1472,17 @@ namespace RenviRen
             return result;
         }
 
-        internal Section Section(RenviRen.Vehicles.Direction CurrentDirection)
+        internal Section Section(SimpleSignals.Vehicles.Direction CurrentDirection)
         {
             Section result = null;
 
             switch (CurrentDirection)
             {
-                case RenviRen.Vehicles.Direction.Left:
+                case SimpleSignals.Vehicles.Direction.Left:
                     result = sectionLeft;
                     break;
 
-                case RenviRen.Vehicles.Direction.Right:
+                case SimpleSignals.Vehicles.Direction.Right:
                     result = sectionRight;
                     break;
             }
@@ -1629,7 +1621,7 @@ namespace RenviRen
 
             spawnRequestID = data.spawnRequestID;
 
-            routeDirection = (RenviRen.Vehicles.Direction)data.routeDirection;
+            routeDirection = (SimpleSignals.Vehicles.Direction)data.routeDirection;
             if (!string.IsNullOrEmpty(data.route))
                 this.route = simulation.routeList.WithHash(data.route);
 
@@ -1732,7 +1724,7 @@ namespace RenviRen
         /// </summary>
         /// <param name="directionOfTravel">Direction (Left or Right) the vehicle will travel after its spawned</param>
         /// <param name="desiredHeadedTowards">the headed towards code reported by the vehicle/consist running the leve crossing or what-have-you</param>
-        public bool IsHeadedCorrectDirection(RenviRen.Vehicles.Direction directionOfTravel, string desiredHeadedTowards)
+        public bool IsHeadedCorrectDirection(SimpleSignals.Vehicles.Direction directionOfTravel, string desiredHeadedTowards)
         {
             bool isOK = false;
 
@@ -1755,7 +1747,7 @@ namespace RenviRen
             return isOK;
         }
 
-        public string HeadedTowardsFriendly(RenviRen.Vehicles.Direction directionOfTravel)
+        public string HeadedTowardsFriendly(SimpleSignals.Vehicles.Direction directionOfTravel)
         {
             string str = "";
 
@@ -1772,7 +1764,7 @@ namespace RenviRen
         /// Options are joined with '_' and empty entries are dropped. For example, "A__B" for Left
         /// yields {"A","B"}. Null fields are normalised to "" first so that Split is safe.
         /// </summary>
-        private String[] ParseHeadedTowards(RenviRen.Vehicles.Direction directionOfTravel)
+        private String[] ParseHeadedTowards(SimpleSignals.Vehicles.Direction directionOfTravel)
         {
             if (headedTowardsLeft == null)
                 headedTowardsLeft = "";
@@ -1780,7 +1772,7 @@ namespace RenviRen
                 headedTowardsRight = "";
             String[] options;
             Char[] delimiters = { '_' };
-            if ((directionOfTravel == RenviRen.Vehicles.Direction.Left))
+            if ((directionOfTravel == SimpleSignals.Vehicles.Direction.Left))
                 options = headedTowardsLeft.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
             else
                 options = headedTowardsRight.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);

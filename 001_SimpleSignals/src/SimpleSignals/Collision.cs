@@ -30,21 +30,21 @@ namespace SimpleSignals{
 						// When we have one track, left will be the whole length of the track minus
 						// the position of the other end of the train
 						if(consist.On.Last == track){
-							if(consist.CurrentDirection == Direction.Right)
+							if(consist.CurrentDirection == Vehicles.Direction.Right)
 								left = track.Length - (float)(consist.On.Length - consist.Distance - consist.Length);
 							else
 								right = (float)(consist.On.Length - consist.Distance - consist.Length);
 						}
-						else if(consist.CurrentDirection == Direction.Right) left = track.Length;
+						else if(consist.CurrentDirection == Vehicles.Direction.Right) left = track.Length;
 						else right = 0;
 
 						if(consist.On.First == track){
-							if(consist.CurrentDirection == Direction.Right)
+							if(consist.CurrentDirection == Vehicles.Direction.Right)
 								right = (float)(consist.Distance); // right value is just the distance
 							else
 								left = track.Length - (float)consist.Distance; // left is the total length - the distance
 						}
-						else if(consist.CurrentDirection == Direction.Right) left = track.Length;
+						else if(consist.CurrentDirection == Vehicles.Direction.Right) left = track.Length;
 						else right = (float)(track.Length - track.Length);
 					}
 					CollisionItem ci = new CollisionItem();

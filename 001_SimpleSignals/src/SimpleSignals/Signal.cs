@@ -434,7 +434,7 @@ namespace SimpleSignals
             {
                 Random rnd = new Random();
                 int randomNumber = rnd.Next(1000);
-                this.labelOrientation = ((randomNumber > 500) ? DangerLabel.OrientationType.Left : DangerLabel.OrientationType.Right);
+                this.labelOrientation = ((randomNumber > 500) ? DangerLabel.OrientationType.Up : DangerLabel.OrientationType.Down);
             }
 
             CanSeeHeadedTowards = canSeeHeadedTowards;
@@ -508,7 +508,7 @@ namespace SimpleSignals
                     {
                         // Tracks with no cascade direction do not block; a track cascading the
                         // same way as the signal is accepted.
-                        if ((t.CascadeDirection != Direction.None) && (t.CascadeDirection != SignalDirection))
+                        if ((t.CascadeDirection != Direction.Neutral) && (t.CascadeDirection != SignalDirection))
                         {
                             cascade = false;
                             break;

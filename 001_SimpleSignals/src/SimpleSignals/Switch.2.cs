@@ -2,7 +2,6 @@ using SimpleSignals.Simulation;
 using System;
 using System.Drawing.Drawing2D;
 using System.Runtime.CompilerServices;
-using Common.Drawing;
 using SimpleSignals.Interlocking;
 
 namespace SimpleSignals

@@ -4,7 +4,6 @@ using System.Drawing ;
 using Common;
 using Common.Debug;
 using Common.Helpers;
-using Common.Settings;
 using SimpleSignals.Simulation;
 using System.Resources;
 using System.Threading;
@@ -12,14 +11,6 @@ using SimpleSignals.Serialization;
 using System.Windows.Forms;
 
 namespace SimpleSignals{
-	public delegate void SwitchStateChange (object sender, SwitchStateChangeArgs e);
-	public delegate void SwitchStateRealLifeChange (object sender, SwitchStateChangeArgs e );
-	public delegate void SwitchDeoccupied (object sender, EventArgs e );
-	public delegate void SwitchDeroute (object sender, EventArgs e );
-	public delegate void SwitchRouteIncr(object sender);
-	public delegate void SwitchRouteDecr(object sender);
-	public delegate void SwitchLockChange(object sender, EventArgs e);
-	public delegate void SwitchLinkedTrackOccChange(object sender);
 
 	public class SwitchStateChangeArgs : EventArgs
 	{

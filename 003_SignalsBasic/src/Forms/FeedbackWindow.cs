@@ -6,6 +6,7 @@ namespace Signals_Basic.Forms
 	using System.Drawing.Drawing2D;
 	using System.Windows.Forms;
 	using Signals_Basic.Properties;
+	using MajorFeedback;
 
 	/// <summary>
 	/// Always-on-top dialog without a control box; its single button closes it.

@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Text;
 
-namespace RenviRen.Interlocking
+namespace SimpleSignals.Interlocking
 {
     /// <summary>
     /// Represents one item in the flank protection list of switches.

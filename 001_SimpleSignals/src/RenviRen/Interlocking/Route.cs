@@ -1,9 +1,9 @@
-namespace RenviRen.Interlocking
+namespace SimpleSignals.Interlocking
 {
     using Common;
-    using RenviRen;
-    using RenviRen.Simulation;
-    using RenviRen.UI.Buttons;
+    using SimpleSignals;
+    using SimpleSignals.Simulation;
+    using SimpleSignals.UI.Buttons;
     using System;
     using System.Collections;
     using System.Collections.Generic;

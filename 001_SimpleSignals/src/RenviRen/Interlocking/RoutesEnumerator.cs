@@ -1,4 +1,4 @@
-namespace RenviRen.Interlocking
+namespace SimpleSignals.Interlocking
 {
     using System;
     using System.Collections;

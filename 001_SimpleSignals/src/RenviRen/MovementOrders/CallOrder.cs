@@ -1,6 +1,6 @@
 using System;
 
-namespace RenviRen.MovementOrders
+namespace SimpleSignals.MovementOrders
 {
     /// <summary>
     /// Order that makes a train call at a station on the given track. It travels in saves inside

@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
 using System.Text;
-using RenviRen.Vehicles;
-using RenviRen.UI.Buttons;
-using RenviRen.Infrastructure;
-using RenviRen.GamePlay;
-using RenviRen.Comm;
-using RenviRen.Simulation;
-using RenviRen.Interlocking;
+using SimpleSignals.Vehicles;
+using SimpleSignals.UI.Buttons;
+using SimpleSignals.Infrastructure;
+using SimpleSignals.GamePlay;
+using SimpleSignals.Comm;
+using SimpleSignals.Simulation;
+using SimpleSignals.Interlocking;
 
-namespace RenviRen.Plugins
+namespace SimpleSignals.Plugins
 {
     /// <summary>
     /// Turns simulator events into one-line text records and raises them through onLogEvent with

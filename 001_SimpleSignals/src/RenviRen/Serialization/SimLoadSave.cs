@@ -2,18 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.Serialization;
-using RenviRen.MovementOrders;
-using RenviRen.Simulation;
-using RenviRen.TimeTable;
-using RenviRen.Vehicles;
+using SimpleSignals.MovementOrders;
+using SimpleSignals.Simulation;
+using SimpleSignals.TimeTable;
+using SimpleSignals.Vehicles;
 
-using RenviRen.GamePlay;
-using RenviRen.UI.Buttons;
+using SimpleSignals.GamePlay;
+using SimpleSignals.UI.Buttons;
 using System.Windows.Forms;
 
 
 
-namespace RenviRen.Serialization
+namespace SimpleSignals.Serialization
 {
     /// <summary>
     /// Snapshot of the whole simulation state, written and read through ISerializable so that every

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace RenviRen.Serialization
+namespace SimpleSignals.Serialization
 {
     /// <summary>
     /// Base type for load and save failures, so callers can catch all of them with one handler.

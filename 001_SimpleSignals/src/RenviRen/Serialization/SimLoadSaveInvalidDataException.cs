@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace RenviRen.Serialization
+namespace SimpleSignals.Serialization
 {
     [Serializable]
     public class SimLoadSaveInvalidDataException : SimLoadSaveException

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 
-using RenviRen.Tracks;
 
-namespace RenviRen.Simulation
+namespace SimpleSignals.Simulation
 {
     /// <summary>
     /// A group is a set of track pieces in a simulation.

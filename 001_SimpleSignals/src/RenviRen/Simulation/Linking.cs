@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace RenviRen.Simulation
+namespace SimpleSignals.Simulation
 {
     public class Linking
     {

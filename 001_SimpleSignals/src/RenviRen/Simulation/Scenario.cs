@@ -6,12 +6,15 @@ using Common;
 using System.Xml;
 using System.Globalization;
 using Common.Helpers;
-using RenviRen.MovementOrders;
-using RenviRen.Vehicles;
-using RenviRen.UI.Buttons;
+using SimpleSignals.MovementOrders;
+using SimpleSignals.Vehicles;
+using SimpleSignals.UI.Buttons;
 
-namespace RenviRen.Simulation
+namespace SimpleSignals.Simulation
 {
+	using Direction = SimpleSignals.Vehicles.Direction;
+	using Helpers = Common.Helpers;
+
 	/// <summary>
 	/// Contains all the information for the scenario including timetables, setup and instructions.
 	/// </summary>

@@ -2,23 +2,13 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using Common.Helpers;
-using Common.ScenarioInformation;
-using Common.Records;
-using Common.TimeTable;
-using Common.TempManProtocol;
 using Common.Parsing;
-using Common.Physics;
 
-using RenviRen.Vehicles;
-using RenviRen.Prespawning;
-using RenviRen.Signalling;
-using RenviRen.TimeTable;
-using RenviRen.MovementOrders;
-using RenviRen.Platforms;
-using RenviRen.TimeTable.TRTSFormat;
-using RenviRen.Obsolete;
-using RenviRen.Simulation;
-using RenviRen.Scripting;
+using SimpleSignals.Vehicles;
+using SimpleSignals.Prespawning;
+using SimpleSignals.TimeTable;
+using SimpleSignals.MovementOrders;
+using SimpleSignals.Simulation;
 
 using System.Globalization;
 using System.Data;
@@ -26,7 +16,7 @@ using System.Data.OleDb;
 using System.IO;
 using System.Windows.Forms;
 
-namespace RenviRen.Simulation {
+namespace SimpleSignals.Simulation {
     public partial class Sim {
 
         #region Loading of Simulation Data from Access/Excel
@@ -60,7 +50,7 @@ namespace RenviRen.Simulation {
             if (!this.Loading) {
                 try {
                     // if loading for the first time use the raw data
-                    this.timeTableMetaData = this.GetTimeTableMetaData(transfer);
+                    this.timeTableMetaData = GetTimeTableMetaData(transfer);
                 } catch (TimeTableException timeTableException) {
                     throw new TimeTableException(timeTableException.Message, TimeTableException.Type.MetaTableError);
                 }
@@ -71,7 +61,7 @@ namespace RenviRen.Simulation {
                 try {
                     // On a resume, the file's metadata must equal the stored metadata, or loading
                     // stops before any table is read.
-                    loadedMetaData = this.GetTimeTableMetaData(transfer);
+                    loadedMetaData = GetTimeTableMetaData(transfer);
                     if (!IsValidTimeTable(timeTableMetaData, loadedMetaData))
                         throw new TimeTableException("Metatable data does not match!", TimeTableException.Type.MetaTableError);
                 }
@@ -250,7 +240,7 @@ namespace RenviRen.Simulation {
             }
 
             List<tempPath> tempPaths;
-            RenviRen.Prespawning.Path path;
+            SimpleSignals.Prespawning.Path path;
             int j;
             Track track;
             TimeTableItem item;
@@ -258,7 +248,7 @@ namespace RenviRen.Simulation {
                 tempPaths = group.Value;
                 // A timetable path is named by its ID with number 0. Every row, including the
                 // first, becomes a piece.
-                path = new RenviRen.Prespawning.Path(group.Key.ToString(), 0);
+                path = new SimpleSignals.Prespawning.Path(group.Key.ToString(), 0);
                 for (j = 0; j < tempPaths.Count; j++) {
                     // Each TrackID is resolved by description. The result is passed on to PathItem
                     // without a null check.
@@ -277,7 +267,7 @@ namespace RenviRen.Simulation {
         /// </summary>
         private void LoadPathTemplates(DBXFer transfer) {
             // this function must be run AFTER schedule has been loaded
-            this.pathTemplates = new List<RenviRen.Prespawning.Path>();
+            this.pathTemplates = new List<SimpleSignals.Prespawning.Path>();
             OleDbDataReader reader = transfer.Command("SELECT * FROM PathTemplates");
 
             LinkedList<tempPath> pathDataList = new LinkedList<tempPath>();
@@ -337,7 +327,7 @@ namespace RenviRen.Simulation {
             string initialTrackID;
             int i;
             string arg1, arg2;
-            RenviRen.Prespawning.Path path;
+            SimpleSignals.Prespawning.Path path;
             int j;
             Track track;
             List<TimeTableItem> items;
@@ -351,7 +341,7 @@ namespace RenviRen.Simulation {
                 i = initialTrackID.LastIndexOf('_');
                 arg1 = initialTrackID.Substring(0, i);
                 arg2 = initialTrackID.Substring(i+1 , initialTrackID.Length - i - 1);
-                path = new RenviRen.Prespawning.Path(arg1, Convert.ToUInt32(arg2));
+                path = new SimpleSignals.Prespawning.Path(arg1, Convert.ToUInt32(arg2));
                 // DB_ID holds the PathID, which is how schedule items find their template.
                 path.DB_ID = group.Key;
                 // The loop starts at 1 because row 0 was used only for the start name and number.
@@ -425,7 +415,7 @@ namespace RenviRen.Simulation {
 
                 try {
                     if (!stabledTrainReader.IsDBNull(stabledTrainReader.GetOrdinal("Direction")))
-                        stabledTrain.direction = (RenviRen.Vehicles.Direction)stabledTrainReader.GetInt32(stabledTrainReader.GetOrdinal("Direction"));
+                        stabledTrain.direction = (SimpleSignals.Vehicles.Direction)stabledTrainReader.GetInt32(stabledTrainReader.GetOrdinal("Direction"));
                     else throw new TimeTableException("Field 'Direction' cannot have a null value.", TimeTableException.Type.MissingData);
                 }
                 catch {
@@ -566,7 +556,7 @@ namespace RenviRen.Simulation {
                         // records the position as given in the table.
                         int distance = (int)Math.Floor(stabledTrain.distance);
 
-                        if (stabledTrain.direction == RenviRen.Vehicles.Direction.Right) {
+                        if (stabledTrain.direction == SimpleSignals.Vehicles.Direction.Right) {
                             int catLength = consistTemplates[stabledTrain.consistTemplate].Length;
                             int trackLength = track.Length;
                             // For Right-facing trains, the position is measured from the other end

@@ -5,11 +5,11 @@ using System.Resources;
 using System.Xml;
 using System.Windows.Forms;
 using Common.Debug;
-using RenviRen.UI;
-using RenviRen.UI.Buttons;
-using RenviRen;
+using SimpleSignals.UI;
+using SimpleSignals.UI.Buttons;
+using SimpleSignals;
 
-namespace RenviRen.Simulation
+namespace SimpleSignals.Simulation
 {
     public partial class Sim
     {
@@ -200,7 +200,7 @@ namespace RenviRen.Simulation
             List<string> retVal = new List<string>();
             foreach (Track track in tracks)
             {
-                if ((!track.IsBlockSection) && (track.TrackType == Track.Type.Through) && (track.sectionLeft == null) && (track.sectionRight == null))
+                if ((!track.IsBlockSection) && (track.TrackType == Track.Type.Boundary) && (track.sectionLeft == null) && (track.sectionRight == null))
                 {
                     retVal.Add(track.FriendlyName);
                 }
@@ -254,8 +254,8 @@ namespace RenviRen.Simulation
         /// </summary>
         private void works_engineeringWorksUpdated(GamePlay.EngineeringWorkItem item)
         {
-            if (bl != null)
-                bl(item);
+            if (workAdded != null)
+                workAdded(item);
         }
 
         /// <summary>
@@ -263,8 +263,8 @@ namespace RenviRen.Simulation
         /// </summary>
         private void greasing_greasingUpdated(GamePlay.Greasing sender)
         {
-            if (bj != null)
-                bj(sender);
+            if (greasingAdded != null)
+                greasingAdded(sender);
         }
 
         #endregion
@@ -353,7 +353,7 @@ namespace RenviRen.Simulation
         /// </summary>
         public void LoadAndLinkCatenaryGroups()
         {
-            this.catenaryGroups = new List<RenviRen.Infrastructure.CatenaryGroup>();
+            this.catenaryGroups = new List<SimpleSignals.Infrastructure.CatenaryGroup>();
             this.catenarySuperGroups = new List<CatenarySuperGroup>();
 
             XmlDocument xDoc = new XmlDocument();
@@ -371,7 +371,7 @@ namespace RenviRen.Simulation
                 // to 255 whatever the parsed value holds.
                 System.Drawing.Color col = System.Drawing.Color.FromArgb(255,System.Drawing.Color.FromArgb(Convert.ToInt32(colStr.Substring(1),16 )));
                 
-                RenviRen.Infrastructure.CatenaryGroup grp = new RenviRen.Infrastructure.CatenaryGroup(name, description,col);
+                SimpleSignals.Infrastructure.CatenaryGroup grp = new SimpleSignals.Infrastructure.CatenaryGroup(name, description,col);
                 grp.Simulation = this;
 
                 // Get the items for this group

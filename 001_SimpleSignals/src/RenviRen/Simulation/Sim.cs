@@ -10,15 +10,15 @@ using System.Resources;
 using System.Xml;
 using Common.Debug;
 using Common.Helpers;
-using RenviRen.Simulation;
-using RenviRen.Infrastructure;
-using RenviRen.Interlocking;
-using RenviRen.MovementOrders;
-using RenviRen.TimeTable;
-using RenviRen.Vehicles;
-using RenviRen.UI.Buttons;
+using SimpleSignals.Simulation;
+using SimpleSignals.Infrastructure;
+using SimpleSignals.Interlocking;
+using SimpleSignals.MovementOrders;
+using SimpleSignals.TimeTable;
+using SimpleSignals.Vehicles;
+using SimpleSignals.UI.Buttons;
 
-namespace RenviRen.Simulation
+namespace SimpleSignals.Simulation
 {
     public partial class Sim
     {

@@ -9,20 +9,17 @@ using System.Reflection;
 using System.Data;
 using System.Data.OleDb;
 using System.Drawing;
-using RenviRen.Vehicles;
-using RenviRen.Prespawning;
-using RenviRen.Simulation;
-using RenviRen.Infrastructure;
-using RenviRen.Comm;
-using RenviRen.MovementOrders;
-using RenviRen.Serialization;
-using RenviRen;
+using SimpleSignals.Vehicles;
+using SimpleSignals.Prespawning;
+using SimpleSignals.Simulation;
+using SimpleSignals.Infrastructure;
+using SimpleSignals.Comm;
+using SimpleSignals.MovementOrders;
+using SimpleSignals.Serialization;
+using SimpleSignals;
 
-namespace RenviRen.TimeTable
+namespace SimpleSignals.TimeTable
 {
-    public delegate void OnSpawn(Consist consist, DateTime spawntime);
-    public delegate void OnPushToNoteForm(TimeTableItem spawningItem, TimeTableItem prevItem);
-    public delegate void OnPushToNoteFormPrespawned(string infoItem);
 
     /// <summary>
     /// Simulates the work of the schedule officer: it spawns trains

@@ -1,4 +1,4 @@
-namespace RenviRen.UI
+namespace SimpleSignals.UI
 {
     using System.CodeDom.Compiler;
     using System.Windows.Forms;

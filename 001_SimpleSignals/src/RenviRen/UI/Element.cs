@@ -1,9 +1,9 @@
-namespace RenviRen.UI
+namespace SimpleSignals.UI
 {
     using Common.Helpers;
-    using RenviRen.Comm;
-    using RenviRen.Interlocking;
-    using RenviRen.Simulation;
+    using SimpleSignals.Comm;
+    using SimpleSignals.Interlocking;
+    using SimpleSignals.Simulation;
     using System;
     using System.Collections.Generic;
     using System.Drawing;
@@ -610,7 +610,8 @@ namespace RenviRen.UI
             Down,
             Neutral,
             Off,
-            On
+            On,
+            Transition
         }
 
         public enum ElementType

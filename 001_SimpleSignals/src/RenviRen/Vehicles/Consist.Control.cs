@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Common.Helpers;
-using RenviRen.GamePlay.Salary;
-using RenviRen.Infrastructure;
-using RenviRen.MovementOrders;
+using SalaryValues = SimpleSignals.GamePlay.Salary.SalaryValues;
+using SimpleSignals.Infrastructure;
+using SimpleSignals.MovementOrders;
 
-namespace RenviRen.Vehicles
+namespace SimpleSignals.Vehicles
 {
 	public partial class Consist
 	{
@@ -396,7 +396,7 @@ namespace RenviRen.Vehicles
 							{   //No Platform or wrong platform
 								// The last track of a platform is collected only if it is Normal
 								// track. Other track types end the run without being added.
-								if (platform.TrackType == Track.Type.Normal)
+								if (platform.TrackType == Track.Type.Boundary)
 								{
 
 									PlatformForStash.Enqueue(platform);
@@ -426,7 +426,7 @@ namespace RenviRen.Vehicles
 							{
 
 								//No Platform or wrong platform
-								if (platform.TrackType == Track.Type.Normal)
+								if (platform.TrackType == Track.Type.Boundary)
 								{
 
 									PlatformForStash.Enqueue(platform);
@@ -1162,7 +1162,7 @@ namespace RenviRen.Vehicles
 										}
 										else
 										{
-											if (aStack.Spawn.SpawnDirection == RenviRen.Direction.Left)
+											if (aStack.Spawn.SpawnDirection == SimpleSignals.Direction.Left)
 											{
 												// The access track is linked to the allocated track,
 												// and the allocated track's far end is cut, so the
@@ -1248,7 +1248,7 @@ namespace RenviRen.Vehicles
 							{
 								// Direction is neutral again only when no route still uses the
 								// track.
-								freeTrack.direction = RenviRen.Direction.Neutral;
+								freeTrack.direction = SimpleSignals.Direction.Neutral;
 							}
 
 
@@ -1256,25 +1256,25 @@ namespace RenviRen.Vehicles
 							{
 								if (CurrentDirection == Direction.Left)
 								{
-									SpawnStack stack = freeTrack.Stack(RenviRen.Direction.Right);
+									SpawnStack stack = freeTrack.Stack(SimpleSignals.Direction.Right);
 									if (stack != null)
 									{
 										// A stack access track with restricted incoming traffic is
 										// left set for outgoing direction once it is freed.
 										if (freeTrack == stack.Access && stack.RestrictIncoming)
 										{
-											freeTrack.direction = RenviRen.Direction.Left;
+											freeTrack.direction = SimpleSignals.Direction.Left;
 										}
 									}
 								}
 								else
 								{
-									SpawnStack stack = freeTrack.Stack(RenviRen.Direction.Left);
+									SpawnStack stack = freeTrack.Stack(SimpleSignals.Direction.Left);
 									if (stack != null)
 									{
 										if (freeTrack == stack.Access && stack.RestrictIncoming)
 										{
-											freeTrack.direction = RenviRen.Direction.Right;
+											freeTrack.direction = SimpleSignals.Direction.Right;
 										}
 									}
 								}

@@ -9,14 +9,12 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Common.Helpers;
-using SimpleSignals.Audio;
 using SimpleSignals.Infrastructure;
 using SimpleSignals.Simulation;
 using SimpleSignals.Vehicles;
 using System.ComponentModel;
 using SimpleSignals.Serialization;
 using SimpleSignals.TimeTable;
-using SimpleSignals.GamePlay.Action;
 using SimpleSignals.GamePlay;
 
 namespace SimpleSignals.Comm
@@ -45,7 +43,7 @@ namespace SimpleSignals.Comm
         TimeTableItem selectedTimeTableItem;
         
 
-        Direction offerableTrainDirection;
+        Vehicles.Direction offerableTrainDirection;
 
         string offerableTrainHeadedTowards;
 
@@ -2751,10 +2749,10 @@ namespace SimpleSignals.Comm
                                 {
                                     // Wrong-line candidates must travel opposite to the spawn
                                     // direction: Left searches Right, anything else searches Left.
-                                    Direction searchdirection = Direction.Left;
+                                    Vehicles.Direction searchdirection = Vehicles.Direction.Left;
 
                                     if (track.SpawnDirection == Direction.Left)
-                                        searchdirection = Direction.Right;
+                                        searchdirection = Vehicles.Direction.Right;
 
                                     // Reads the NEIGHBOUR macro, so it must already be in macros
                                     // when this call is made.
@@ -2825,10 +2823,10 @@ namespace SimpleSignals.Comm
                         {
                             // Here the search follows the spawn direction itself: Left stays Left,
                             // anything else becomes Right.
-                            Direction search = Direction.Right;
+                            Vehicles.Direction search = Vehicles.Direction.Right;
                             
                             if (SelectedTrack.SpawnDirection == Direction.Left)
-                                search = Direction.Left;
+                                search = Vehicles.Direction.Left;
 
                             Section next_ = SelectedTrack.Section(search);
 
@@ -3465,7 +3463,7 @@ namespace SimpleSignals.Comm
         }
         
         [Category("Data"), Description("This is the direction trains must be going if they are offerable to a stack.")]
-        public Direction OfferableTrainDirection
+        public Vehicles.Direction OfferableTrainDirection
         {
             get { return offerableTrainDirection; }
             set { offerableTrainDirection = value; }
@@ -3948,7 +3946,7 @@ namespace SimpleSignals.Comm
             this.option = data.option;
 
             offerableTrainHeadedTowards = data.offerableTrainHeadedTowards;
-            offerableTrainDirection = (Direction)data.offerableTrainDirection;
+            offerableTrainDirection = (Vehicles.Direction)data.offerableTrainDirection;
 
             selectedTrack = simulation.TrackByDescription(data.selectedTrack);
             selectedTrain = simulation.consistList.WithID(data.selectedTrain);

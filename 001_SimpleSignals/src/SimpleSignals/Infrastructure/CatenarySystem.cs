@@ -6,7 +6,6 @@ using System.Drawing;
 using SimpleSignals.Serialization;
 using SimpleSignals.Simulation;
 using SimpleSignals.Vehicles;
-using Common.Drawing;
 using System.Resources;
 
 

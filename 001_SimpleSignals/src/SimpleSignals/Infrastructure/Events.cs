@@ -1,7 +1,6 @@
 using SimpleSignals.Vehicles;
 
 using Common.Helpers;
-using Common.IntraSim;
 
 namespace SimpleSignals.Infrastructure
 {

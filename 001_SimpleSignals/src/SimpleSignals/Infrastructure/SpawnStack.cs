@@ -667,7 +667,7 @@ namespace SimpleSignals.Infrastructure
                 // No answer: the train is queued again and retried after 30 to 59 seconds.
                 TimeToTryOffer = Simulation.timer.Now.AddSeconds(simulation.RandomProvider.Next(TIME_TO_ALLOW_ROUTE, 60));//Add some random time so it doesnt call people too quick
             }
-            if (result == CommConversation.CommResult.Accept)
+            if (result == CommConversation.CommResult.Allow)
             {
                 ((Consist)conversation.Tag).WaitingOnStack = false;
                 Access.Reserved = conversation.SelectedTrain;

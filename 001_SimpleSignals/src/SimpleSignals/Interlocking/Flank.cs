@@ -5,7 +5,6 @@ using SimpleSignals.Infrastructure;
 using System.Security.Cryptography;
 using Common.Helpers;
 using System.Windows.Forms;
-using Common.Drawing;
 
 namespace SimpleSignals.Interlocking
 {

@@ -671,7 +671,7 @@ namespace SimpleSignals.Interlocking
                     }
                     else if (simulation.Console != null)
                     {
-                        simulation.Console.Write("No Settable Routes Found!", Severity.NORMAL);
+                        simulation.Console.Write("No Settable Routes Found!", Severity.Normal);
                     }
                 }
             }

@@ -1,5 +1,4 @@
 using System;
-using SimpleSignals.Common.Route;
 
 namespace SimpleSignals.MovementOrders
 {

@@ -1,6 +1,5 @@
 using System;
 
-using SimpleSignals.Trains;
 
 using SimpleSignals.Vehicles;
 using SimpleSignals.Serialization;
@@ -17,8 +16,8 @@ namespace SimpleSignals.MovementOrders
         private int uncoupleIndex;
         private int timeoutLeft;
         private int timeoutRight;
-        private Direction directionLeft;
-        private Direction directionRight;
+        private Vehicles.Direction directionLeft;
+        private Vehicles.Direction directionRight;
         private bool leftCallsIn;
         private bool rightCallsIn;
 
@@ -70,13 +69,13 @@ namespace SimpleSignals.MovementOrders
             set { timeoutRight = value; }
         }
 
-        public Direction DirectionLeft
+        public Vehicles.Direction DirectionLeft
         {
             get { return directionLeft; }
             set { directionLeft = value; }
         }
 
-        public Direction DirectionRight
+        public Vehicles.Direction DirectionRight
         {
             get { return directionRight; }
             set { directionRight = value; }
@@ -110,8 +109,8 @@ namespace SimpleSignals.MovementOrders
             string LeftID,
             string RightID,
             int UncoupleIndex,
-            Direction DirectionLeft,
-            Direction DirectionRight,
+            Vehicles.Direction DirectionLeft,
+            Vehicles.Direction DirectionRight,
             int LeftTimeout,
             int RightTimeout,
             bool LeftCallsIn,

@@ -4,6 +4,7 @@ using SimpleSignals.Simulation;
 using SimpleSignals.Vehicles;
 
 namespace SimpleSignals.Prespawning {
+	using Direction = SimpleSignals.Vehicles.Direction;
 	/// <summary>
 	/// Ordered tracks where new trains are placed. Spawning starts at the last item and walks
 	/// toward index 0.
@@ -95,7 +96,7 @@ namespace SimpleSignals.Prespawning {
 		/// </summary>
 		public Direction PathDirection {
 			get {
-				if (this[this.Count - 1].track.SpawnDirection == Infrastructure.Direction.Left) {
+				if (this[this.Count - 1].track.SpawnDirection == SimpleSignals.Direction.Left) {
 					return Direction.Left;
 				} else {
 					return Direction.Right;
@@ -214,7 +215,7 @@ namespace SimpleSignals.Prespawning {
 			Platform platform = item.track.Platform;
 			Track first = this[0].track;
 			Direction dir = Direction.Left;
-			if (first.SpawnDirection == Infrastructure.Direction.Left) {
+			if (first.SpawnDirection == SimpleSignals.Direction.Left) {
 				dir = Direction.Right;
 			}
 			//get the item which reaches the trainlength

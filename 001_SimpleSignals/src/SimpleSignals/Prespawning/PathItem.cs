@@ -1,4 +1,3 @@
-using SimpleSignals.Common.Route;
 
 namespace SimpleSignals.Prespawning
 {

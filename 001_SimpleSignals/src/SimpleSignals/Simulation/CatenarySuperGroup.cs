@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Common.Drawing;
 using System.ComponentModel;
 using SimpleSignals.Interlocking;
 using SimpleSignals.Serialization;

@@ -114,7 +114,7 @@ namespace SimpleSignals.Simulation
         /// Position along the track, measured in the units the movement code uses.
         /// </summary>
         public double distance;
-        public Direction direction;
+        public Vehicles.Direction direction;
         public string type;
         public string destination;
         public string commDestination;

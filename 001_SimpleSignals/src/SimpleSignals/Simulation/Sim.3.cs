@@ -36,8 +36,8 @@ namespace SimpleSignals.Simulation
                 string orderLocation = "";
                 string orderTrack = "";
                 int index = 0;
-                Direction leftDirection;
-                Direction rightDirection;
+                Vehicles.Direction leftDirection;
+                Vehicles.Direction rightDirection;
                 int leftTimeout;
                 int rightTimeout;
                 bool leftCalls;
@@ -122,7 +122,7 @@ namespace SimpleSignals.Simulation
                 if (!reader.IsDBNull(reader.GetOrdinal("UncoupleLeftDirection")))
                 {
                     // Only 0 maps to Left; any other stored value, not just 1, gives Right.
-                    leftDirection = (reader.GetInt32(reader.GetOrdinal("UncoupleLeftDirection")) == 0) ? Direction.Left : Direction.Right;
+                    leftDirection = (reader.GetInt32(reader.GetOrdinal("UncoupleLeftDirection")) == 0) ? Vehicles.Direction.Left : Vehicles.Direction.Right;
                 }
                 else
                 {
@@ -130,7 +130,7 @@ namespace SimpleSignals.Simulation
                 }
                 if (!reader.IsDBNull(reader.GetOrdinal("UncoupleRightDirection")))
                 {
-                    rightDirection = (reader.GetInt32(reader.GetOrdinal("UncoupleRightDirection")) == 0) ? Direction.Left : Direction.Right;
+                    rightDirection = (reader.GetInt32(reader.GetOrdinal("UncoupleRightDirection")) == 0) ? Vehicles.Direction.Left : Vehicles.Direction.Right;
                 }
                 else
                 {

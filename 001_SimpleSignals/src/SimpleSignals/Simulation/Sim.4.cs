@@ -8,14 +8,10 @@ using System.IO;
 using System.Xml;
 
 using SimpleSignals.UI.Buttons;
-using Common.ControlExtended;
 using Common.Debug;
 using Common.Helpers;
-using Common.Meteorology;
 using Common.Wrappers;
-using Common.Xml;
 
-using Signal = SimpleSignals.UI.Buttons.Signal;
 
 namespace SimpleSignals.Simulation
 {
@@ -38,8 +34,8 @@ namespace SimpleSignals.Simulation
         /// <param name="value">Progress between 0 and 1.</param>
         protected void UpdateLoadValue(double value)
         {
-            if (loadValueChange != null)
-                loadValueChange(value);
+            if (loadUpdate != null)
+                loadUpdate(value);
         }
 
         //tweakables
@@ -339,11 +335,11 @@ namespace SimpleSignals.Simulation
                 {
                     switch (sg.SignalAspect)
                     {
-                        case SimpleSignals.UI.Buttons.Signal.VisualAspect.TurnedDownProceed:
+                        case Signal.VisualAspect.TurnedDownProceed:
 
                             object[] p = { "Signal", new Common.Wrappers.Int((int)sg.Type),
-                                             (flop) ? UI.Buttons.Signal.VisualAspect.TurnedDownProceed.ToString() :
-                                             UI.Buttons.Signal.VisualAspect.TurnedDown.ToString() };
+                                             (flop) ? Signal.VisualAspect.TurnedDownProceed.ToString() :
+                                             Signal.VisualAspect.TurnedDown.ToString() };
                             FastDraw(p, sg.Location, startButtonTree);
 
                             redraw = true;
@@ -633,8 +629,8 @@ namespace SimpleSignals.Simulation
                             // per session.
                             if (!ShowedBriefing && !loading)
                             {
-                                if (this.showBriefing != null)
-                                    this.showBriefing();
+                                if (this.onBriefingRequired != null)
+                                    this.onBriefingRequired();
                             
                                 ShowedBriefing = true;
                             }
@@ -754,8 +750,8 @@ namespace SimpleSignals.Simulation
         /// <param name="consist">The train to be despawned</param>
         protected virtual void Despawn(SimpleSignals.Vehicles.Consist consist)
         {
-            if (ConsistRemove != null)
-                ConsistRemove(consist);
+            if (despawn != null)
+                despawn(consist);
         }
 
         /// <summary>

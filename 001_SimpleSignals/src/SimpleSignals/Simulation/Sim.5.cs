@@ -6,10 +6,10 @@ using System.Resources;
 using System.Text;
 using System.Windows.Forms;
 using Common;
-using Common.Drawables;
 using Common.Helpers;
 using Common.Wrappers;
 using MajorFeedback;
+using Signals_Basic.Forms;
 using SimpleSignals.Interlocking;
 using SimpleSignals.UI;
 using SimpleSignals.UI.Buttons;
@@ -368,8 +368,8 @@ namespace SimpleSignals.Simulation
 
         private void track_onOccupationChange(Track track)
         {
-            if (bi != null)
-                bi(track);
+            if (trackOccupationChanged != null)
+                trackOccupationChanged(track);
         }
 
         internal bool AlternativeExists(Track track)
@@ -494,7 +494,7 @@ namespace SimpleSignals.Simulation
             do
             {
                 Track s = tracks[rand.Next(0, tracks.Count)];
-                if (s.TrackType == Track.Type.Plain)
+                if (s.TrackType == Track.Type.Boundary)
                 {
                     ret = s;
                 }
@@ -642,7 +642,7 @@ namespace SimpleSignals.Simulation
             {
                 if (!s.IsPermissive && !s.FirstTrack.Occupied)
                 {
-                    if (s.SignalDirection == Common.Drawables.Direction.Left)
+                    if (s.SignalDirection == SimpleSignals.Direction.Left)
                         s.FirstTrack.CascadeReferenceToLeft = null;
                     else
                         s.FirstTrack.CascadeReferenceToRight = null;
@@ -866,9 +866,9 @@ namespace SimpleSignals.Simulation
         {
             // Wrong-line spawn tracks are those whose spawn direction is opposite to the train's
             // travel direction.
-            Common.Drawables.Direction wrongLine = Common.Drawables.Direction.Right;
+            SimpleSignals.Direction wrongLine = SimpleSignals.Direction.Right;
             if (direction == Vehicles.Direction.Right)
-                wrongLine = Common.Drawables.Direction.Left;
+                wrongLine = SimpleSignals.Direction.Left;
             List<Track> ret = new List<Track>();
             foreach (Track t in tracks)
             {
@@ -899,7 +899,7 @@ namespace SimpleSignals.Simulation
                 Consist c = (Consist)ide.Value;
                 if (c.Speed == 0)
                 {
-                    if (c.On.Last.TrackType == Track.Type.Plain)
+                    if (c.On.Last.TrackType == Track.Type.Boundary)
                     {
                         if (c.HasDriver)
                         {
@@ -974,7 +974,7 @@ namespace SimpleSignals.Simulation
         /// For yard tracks, a non-permissive signal at the requested end is preferred. Otherwise
         /// the other end's signal is used even if it is permissive.
         /// </summary>
-        internal string TranslateTrackToPhone(Track Site, Common.Drawables.Direction endPoint)
+        internal string TranslateTrackToPhone(Track Site, SimpleSignals.Direction endPoint)
         {
             string translated = "";
             if (Site.IsBlockSection) // BTB
@@ -994,9 +994,9 @@ namespace SimpleSignals.Simulation
                 }
 
             }
-            else if (Site.TrackType == Track.Type.Plain) // Yard
+            else if (Site.TrackType == Track.Type.Boundary) // Yard
             {
-                if (endPoint == Common.Drawables.Direction.Right)
+                if (endPoint == SimpleSignals.Direction.Right)
                 {
                     if (Site.RightSignal != null && !Site.RightSignal.IsPermissive)
                     {
@@ -1051,7 +1051,7 @@ namespace SimpleSignals.Simulation
             {
                 translated = Site.BlockSection.ShortDescription;
             }
-            else if (Site.TrackType == Track.Type.Plain) // Yard
+            else if (Site.TrackType == Track.Type.Boundary) // Yard
             {
                 if (Site.LeftSignal != null && !Site.LeftSignal.IsPermissive)
                 {
@@ -1083,8 +1083,8 @@ namespace SimpleSignals.Simulation
         }
         internal void TrainMoved(Consist train)
         {
-            if (bn != null)
-                bn(train);
+            if (onConsistSpeedChange != null)
+                onConsistSpeedChange(train);
         }
         internal Consist ConsistWithUniqueID(string guid)
         {
@@ -1116,7 +1116,7 @@ namespace SimpleSignals.Simulation
             // The simulation is paused while the modal dialog is shown, centred on the panel's
             // screen, and resumes after it closes.
             timer.Pause();
-            FeedbackWindow fw = new FeedbackWindow(title,button,message,FeedbackType.Critical);
+            FeedbackWindow fw = new FeedbackWindow(title,button,message,FeedbackType.Severe);
             fw.TopMost = true;
             fw.StartPosition = FormStartPosition.Manual;
             Screen s = Screen.FromControl(panel);
@@ -1132,50 +1132,50 @@ namespace SimpleSignals.Simulation
 
         public event OnSimTimeChange onSimTimeChange
         {
-            add { br += value; }
-            remove { br -= value; }
+            add { simTimeChange += value; }
+            remove { simTimeChange -= value; }
         }
         public event OnHoverText onHoverText
         {
-            add { bs += value; }
-            remove { bs -= value; }
+            add { hoverTextChanged += value; }
+            remove { hoverTextChanged -= value; }
         }
         protected virtual void OnHoverTxt(SimObjectHoverArgs e)
         {
-            if (bs != null)
-                bs(this, e);
+            if (hoverTextChanged != null)
+                hoverTextChanged(this, e);
         }
         public event OnDesignClick onDesignClick
         {
-            add { bt += value; }
-            remove { bt -= value; }
+            add { designClick += value; }
+            remove { designClick -= value; }
         }
 
         public event OnDesignMove onDesignMove
         {
-            add { bu += value; }
-            remove { bu -= value; }
+            add { designMove += value; }
+            remove { designMove -= value; }
         }
 
         public event OnDesignHover onDesignHover
         {
-            add { bv += value; }
-            remove { bv -= value; }
+            add { designHover += value; }
+            remove { designHover -= value; }
         }
         public event OnFlankClick onFlankClick
         {
-            add { bw += value; }
-            remove { bw -= value; }
+            add { flankClick += value; }
+            remove { flankClick -= value; }
         }
         public event OnViewDebug onViewDebug
         {
-            add { bx += value; }
-            remove { bx -= value; }
+            add { viewDebug += value; }
+            remove { viewDebug -= value; }
         }
         public event OnDespawn OnDeSpawn
         {
-            add { bz += value; }
-            remove { bz -= value; }
+            add { despawn += value; }
+            remove { despawn -= value; }
         }
         private void canvas_MouseMove(object sender, MouseEventArgs e)
         {
@@ -1256,13 +1256,13 @@ namespace SimpleSignals.Simulation
 
         public event MagnifyCenterChanged OnMagnifyCenterChanged
         {
-            add { ca += value; }
-            remove { ca -= value; }
+            add { magnifyCenterChanged += value; }
+            remove { magnifyCenterChanged -= value; }
         }
         public event DrawOccurred OnDrawOccurred
         {
-            add { cb += value; }
-            remove { cb -= value; }
+            add { drawOccurred += value; }
+            remove { drawOccurred -= value; }
         }
         
     }

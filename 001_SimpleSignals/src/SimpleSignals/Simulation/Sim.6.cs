@@ -580,7 +580,7 @@ namespace SimpleSignals.Simulation
         {
             SendButton sb = sender as SendButton;
             // Every attached switch key is notified before the send button itself is redrawn.
-            for (int i = 0; i < sb.switchKeys.Count; i++)
+            for (int i = 0; i < sb.switchKeys.Length; i++)
             {
                 SwitchKey skey = (sb.switchKeys[i]);
                 skey.SendButtonPress();
@@ -927,7 +927,7 @@ namespace SimpleSignals.Simulation
 
         private void DrawSectionLightLeft(Section section)
         {
-            if (section.SymmetryType != SectionSymmetry.Type.None)
+            if (section.SymmetryType != Section.Symmetry.Single)
             {
                 object[] obj =
            new object[]
@@ -943,14 +943,14 @@ namespace SimpleSignals.Simulation
           new object[]
               {
                     "SectionLight",
-                    section.LeftLight == Signal.SectionColour.Red ? "Red" : "Off"
+                    section.LeftLight == Section.SectionLightState.On ? "Red" : "Off"
               };
                 this.DrawWithErase(obj, section.RightLightLocation, this.sectionLightTree);
             }
         }
         private void DrawSectionLightRight(Section section)
         {
-            if (section.SymmetryType != SectionSymmetry.Type.None)
+            if (section.SymmetryType != Section.Symmetry.Single)
             {
                 object[] obj =
                    new object[]
@@ -965,7 +965,7 @@ namespace SimpleSignals.Simulation
                 string colour = "Off";
                 // Without symmetry, the right-hand light shows Green for direction Right or Any
                 // and Off otherwise, drawn at the left location.
-                if (section.DirectionFlag == Direction.Right || section.DirectionFlag == Direction.Any)
+                if (section.DirectionFlag == Direction.Right || section.DirectionFlag == Direction.Both)
                 {
                     colour = "Green";
                 }
@@ -1116,13 +1116,13 @@ namespace SimpleSignals.Simulation
         {
             // No update is sent without a registered callback, during a power change, or while
             // magnifier updates are blocked.
-            if (this.cb != null)
+            if (this.drawOccurred != null)
             {
                 if (!this.PowerChangeInEffect)
                 {
                     if (!this.PreventMagnifierUpdate)
                     {
-                        this.cb(rectangle);
+                        this.drawOccurred(rectangle);
                     }
                 }
             }
@@ -1130,17 +1130,17 @@ namespace SimpleSignals.Simulation
 
         protected virtual void OnSimTimeChange(TimeChangeEventArgs e)
         {
-            if (this.br != null)
+            if (this.simTimeChange != null)
             {
-                this.br(this, e);
+                this.simTimeChange(this, e);
             }
         }
 
         protected virtual void OnDebugView(object sender, string text)
         {
-            if (this.bx != null)
+            if (this.viewDebug != null)
             {
-                this.bx(sender, text);
+                this.viewDebug(sender, text);
             }
         }
         #endregion

@@ -12,14 +12,10 @@ using System.Windows.Forms;
 using SimpleSignals;
 using Common;
 using Common.Debug;
-using Common.Exceptions;
-using Common.Gestures;
 using Common.Helpers;
-using Common.Loader;
 using Common.Wrappers;
 using SimpleSignals.Comm;
 using SimpleSignals.GamePlay;
-using SimpleSignals.Highlighting;
 using SimpleSignals.Infrastructure;
 using SimpleSignals.Interlocking;
 using SimpleSignals.MovementOrders;
@@ -116,16 +112,11 @@ namespace SimpleSignals.Simulation {
         private bool notrains; // used by expert panel stuff
         private bool spawnConfirm; // same as above
 
-        private PlacingDangerLabelActivated placingDangerLabelActivated;
-        private PlacingDangerLabelDisabled placingDangerLabelDisabled;
-        private RemovingDangerLabelActivated removingDangerLabelActivated;
-        private RemovingDangerLabelDisabled removingDangerLabelDisabled;
         private OnBriefingRequired briefingRequired;
         private LockAuxiliaryUI lockAuxiliaryUI;
         private LockAuxiliaryUI unlockAuxiliaryUI;
         private bool loading;
         private bool keyValidated;
-        private TrackOccupationChanged trackOccupationChanged;
 
         private Point magnifyCenter;
         private Point defaultMagnifyCenter;
@@ -513,7 +504,6 @@ namespace SimpleSignals.Simulation {
         /// </summary>
         public bool flanking;
 
-        private GreasingAdded greasingAdded;
         /// <summary>
         /// The switch greasing system
         /// </summary>
@@ -522,13 +512,8 @@ namespace SimpleSignals.Simulation {
         /// The engineering works system
         /// </summary>
         public EngineeringWorks works;
-        private LoadUpdate loadUpdate;
         private EngineeringWorkAdded engineeringWorkAdded;
-        private FailureScheduled failureScheduled;
         private ConsistSpeedChange consistSpeedChange;
-        private EndSimulation endSimulation;
-        private VisibilityChange visibilityChange;
-        private SunTransitionChange sunTransitionChange;
         /// <summary>
         /// Localisation agent for this module
         /// </summary>
@@ -569,7 +554,7 @@ namespace SimpleSignals.Simulation {
         private bool dodraw;
 
         private OnSimTimeChange simTimeChange;
-        private OnHoverText hoverText;
+        private OnHoverText hoverTextChanged;
         private OnDesignClick designClick;
         private OnDesignMove designMove;
         private OnDesignHover designHover;

@@ -24,7 +24,7 @@ namespace SimpleSignals.Simulation
             heavySignalData = new Dictionary<Signal, string>();
 
             if (debug && console != null)
-                console.Write("Creating Signals...", Common.Debug.Severity.Inform);
+                console.Write("Creating Signals...", Common.Debug.Severity.Information);
 
             activeSignals = new List<Signal>();
             signals = new List<Signal>();
@@ -131,7 +131,7 @@ namespace SimpleSignals.Simulation
         {
 
             if (debug && console != null)
-                console.Write("Creating Coop Buttons...", Common.Debug.Severity.Inform);
+                console.Write("Creating Coop Buttons...", Common.Debug.Severity.Information);
 
             coopButtons = new List<CoopButton>();
 
@@ -163,7 +163,7 @@ namespace SimpleSignals.Simulation
         private void CreateEndButtons()
         {
             if (debug && console != null)
-                console.Write("Creating End Buttons...", Common.Debug.Severity.Inform);
+                console.Write("Creating End Buttons...", Common.Debug.Severity.Information);
 
             endbuttons = new List<EndButton>();
 
@@ -310,7 +310,7 @@ namespace SimpleSignals.Simulation
         private void CreateSendButtons()
         {
             if (debug && console != null)
-                console.Write("Creating Send Buttons...", Common.Debug.Severity.Inform);
+                console.Write("Creating Send Buttons...", Common.Debug.Severity.Information);
 
             sendbuttons = new List<SendButton>();
 
@@ -347,7 +347,7 @@ namespace SimpleSignals.Simulation
         private void CreateAnnounceButtons()
         {
             if (debug && console != null)
-                console.Write("Creating Announcement Buttons...", Common.Debug.Severity.Inform);
+                console.Write("Creating Announcement Buttons...", Common.Debug.Severity.Information);
 
             announcebuttons = new List<AnnounceButton>();
 
@@ -424,7 +424,7 @@ namespace SimpleSignals.Simulation
             Track.rm = rmPanel;
 
             if (debug && console != null)
-                console.Write("Creating Tracks...", Common.Debug.Severity.Inform);
+                console.Write("Creating Tracks...", Common.Debug.Severity.Information);
 
             string blockStart = "BLOCK_";
             string stackStart = "STACK_";
@@ -523,7 +523,7 @@ namespace SimpleSignals.Simulation
             Size buttonSize = Size.Empty;
 
             if (debug && console != null)
-                console.Write("Creating Automatic Block Sections...", Common.Debug.Severity.Inform);
+                console.Write("Creating Automatic Block Sections...", Common.Debug.Severity.Information);
 
             sections = new List<Section>();
 
@@ -885,7 +885,7 @@ namespace SimpleSignals.Simulation
         private void LinkSwitchesToSwitches()
         {
             if (debug)
-                console.Write("Linking switches to switches...", Common.Debug.Severity.Inform);
+                console.Write("Linking switches to switches...", Common.Debug.Severity.Information);
             for (int i = 0; i < switches.Count; i++)
             {
                 // Coupling is set on both points, so the partner is skipped when its turn comes

@@ -1,7 +1,4 @@
-using Common.Enums;
 using System.Windows.Forms;
-using Helpers;
-using Common.Route;
 
 namespace SimpleSignals.Simulation
 {
@@ -60,7 +57,7 @@ namespace SimpleSignals.Simulation
             // section ID gives a null section and the loop throws.
             Section referencedSection = simulation.SectionWithID(name);
 
-            foreach (Common.Route.Track t in referencedSection.Tracks)
+            foreach (Track t in referencedSection.Tracks)
             {
                 this.AttachGroupAndAdd(t.Description);
             }
@@ -70,7 +67,7 @@ namespace SimpleSignals.Simulation
         {
             // An unknown description gives a null track, and the next line throws before anything
             // is added.
-            Common.Route.Track t = simulation.TrackByDescription(name);
+            Track t = simulation.TrackByDescription(name);
             t.VisibilityGroup = this;
             this.tracks.Add(t);
         }

@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using SimpleSignals.Infrastructure;
 using SimpleSignals.Simulation;
 using SimpleSignals.Vehicles;
-using SimpleSignals.Trains;
 using SimpleSignals.Serialization;
 using SimpleSignals.MovementOrders;
 using SimpleSignals.Prespawning;
-using SimpleSignals.Diagnostics;
 
 namespace SimpleSignals.TimeTable
 {
@@ -41,7 +39,7 @@ namespace SimpleSignals.TimeTable
         public string RawPlatformDataString = "";
         private int consistTemplate;
         private string[] extraOrdinaryTracks;
-        private Direction extraOrdinaryDirection;
+        private Vehicles.Direction extraOrdinaryDirection;
         private string trainInstructions;
 
         private bool stale;
@@ -442,7 +440,7 @@ namespace SimpleSignals.TimeTable
             set { headedTowards = value; }
         }
 
-        public Direction ExtraOrdinaryDirection
+        public Vehicles.Direction ExtraOrdinaryDirection
         {
             get { return extraOrdinaryDirection; }
             set { extraOrdinaryDirection = value; }
@@ -796,7 +794,7 @@ namespace SimpleSignals.TimeTable
             expected = data.expected;
             extra = data.extra;
             extraAnnounced = data.extraAnnounced;
-            extraOrdinaryDirection = (Direction)data.extraOrdinaryDirection;
+            extraOrdinaryDirection = (Vehicles.Direction)data.extraOrdinaryDirection;
             extraOrdinaryTracks = data.extraOrdinaryTracks;
             fac = data.fac;
             friday = data.friday;

@@ -5,8 +5,6 @@ using System.Drawing.Text;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Common;
-using Common.Config;
-using SimpleSignals.Comm.Helpers;
 using SimpleSignals.Simulation;
 using Common.Helpers;
 

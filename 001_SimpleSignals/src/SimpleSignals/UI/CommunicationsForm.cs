@@ -1015,7 +1015,7 @@ namespace SimpleSignals.UI
                 conversation.Stack.Spawn.SpawningDisabled = true;
             }
 
-            if (result == CommConversation.CommResult.Affirm)
+            if (result == CommConversation.CommResult.Allow)
             {//permission given for train to come onto spawn track
                 // Splices the train's allocated stack track between the access and spawn tracks.
                 // When the spawn direction is Left the links go on the Right side; otherwise they
@@ -1079,7 +1079,7 @@ namespace SimpleSignals.UI
 
             // Affirm stops new trains spawning on the chosen track, and AllowAlternative lets them
             // spawn again.
-            if (result == CommConversation.CommResult.Affirm)
+            if (result == CommConversation.CommResult.Allow)
             {
                 conversation.SelectedTrack.SpawningDisabled = true;
             }

@@ -1,11 +1,8 @@
-using Common.Properties;
 using SimpleSignals.GamePlay;
 using SimpleSignals.Simulation;
 using SimpleSignals.Vehicles;
 using System;
 using System.Windows.Forms;
-using Common.Drawing.Pseudo3DEffects;
-using Common.IntraSim;
 
 namespace SimpleSignals.UI
 {

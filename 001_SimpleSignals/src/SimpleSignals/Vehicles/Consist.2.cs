@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using SimpleSignals.GamePlay;
 
-using SimpleSignals.Physics;
 using SimpleSignals.Infrastructure;
 using SimpleSignals.MovementOrders;
 using SimpleSignals.TimeTable;
-using SimpleSignals.SpeedMonitoring;
 using SimpleSignals.Simulation;
-using SimpleSignals.GamePlay.SignallingErrors;
 
 namespace SimpleSignals.Vehicles
 {
@@ -391,7 +388,7 @@ namespace SimpleSignals.Vehicles
                 // side is cut depends on the spawn direction.
                 if (access.Reserved == null)
                 {
-                    if (memberOfStack.Spawn.SpawnDirection == Direction.Left)
+                    if (memberOfStack.Spawn.SpawnDirection == SimpleSignals.Direction.Left)
                     {
                         access.Right = null;
                     }
@@ -700,9 +697,9 @@ namespace SimpleSignals.Vehicles
 
         public void UpdateOrders()
         {
-            if (this.cx != null)
+            if (this.onOrdersChange != null)
             {
-                this.cx(this);
+                this.onOrdersChange(this);
             }
         }
 
@@ -730,14 +727,14 @@ namespace SimpleSignals.Vehicles
             Track track = this.On.First;
             // This walks back through the cascaded tracks behind the train, then adds the last one
             // and the next track beyond it, if there is one.
-            for (Direction dir = this.VehDirectionToSigDirection(this.Opposite(this.CurrentDirection)); track.HasCascadeFrom(dir); track = track.CascadeFrom(dir))
+            for (SimpleSignals.Direction dir = VehDirectionToSigDirection(Opposite(this.CurrentDirection)); track.HasCascadeFrom(dir); track = track.CascadeFrom(dir))
             {
                 consistQueue.Enqueue(track);
             }
             consistQueue.Enqueue(track);
-            if (track.Next(this.Opposite(this.CurrentDirection)) != null)
+            if (track.Next(Opposite(this.CurrentDirection)) != null)
             {
-                consistQueue.Enqueue(track.Next(this.Opposite(this.CurrentDirection)));
+                consistQueue.Enqueue(track.Next(Opposite(this.CurrentDirection)));
             }
             newBehindQueue = new ConsistQueue();
             newBehindQueue.Enqueue(consistQueue);
@@ -753,7 +750,7 @@ namespace SimpleSignals.Vehicles
                     flag = false;
                     break;
                 }
-                if (track2.Signal(this.Opposite(this.CurrentDirection)) != null)
+                if (track2.Signal(Opposite(this.CurrentDirection)) != null)
                 {
                     result = true;
                     break;
@@ -786,7 +783,7 @@ namespace SimpleSignals.Vehicles
             converse.macros.Add("THISBOX", this.simulation.ThisBox);
             converse.macros.Add("TRACK", this.on.Last.FriendlyName);
             converse.OnResult += new SimpleSignals.Comm.CommConversation.CommConversationResult(this.c_OnResultTrainCallsInForPower);
-            converse.Call(this.simulation.TranslateTrackToPhone(this.On.Last, this.VehDirectionToSigDirection(this.CurrentDirection)), SimpleSignals.Comm.CommSystem.Transceivers.Track, SimpleSignals.Comm.CommSystem.Transceivers.Dispatcher);
+            converse.Call(this.simulation.TranslateTrackToPhone(this.On.Last, VehDirectionToSigDirection(this.CurrentDirection)), SimpleSignals.Comm.CommSystem.Transceivers.Track, SimpleSignals.Comm.CommSystem.Transceivers.Dispatcher);
         }
 
         private void c_OnResultTrainCallsInForPower(SimpleSignals.Comm.CommConversation.CommResult result)
@@ -866,7 +863,7 @@ namespace SimpleSignals.Vehicles
             converse.macros.Add("DIRECTION", HeadedTowards);
             converse.macros.Add("WRONGDIR", this.On.Last.HeadedTowardsFriendly(this.CurrentDirection));
             converse.OnResult += new SimpleSignals.Comm.CommConversation.CommConversationResult(this.c_OnResultCalledInForWrongDirection);
-            converse.Call(this.simulation.TranslateTrackToPhone(this.On.Last, this.VehDirectionToSigDirection(this.CurrentDirection)), SimpleSignals.Comm.CommSystem.Transceivers.Track, SimpleSignals.Comm.CommSystem.Transceivers.Dispatcher);
+            converse.Call(this.simulation.TranslateTrackToPhone(this.On.Last, VehDirectionToSigDirection(this.CurrentDirection)), SimpleSignals.Comm.CommSystem.Transceivers.Track, SimpleSignals.Comm.CommSystem.Transceivers.Dispatcher);
         }
 
         private void c_OnResultCalledInForWrongDirection(SimpleSignals.Comm.CommConversation.CommResult result)
@@ -917,7 +914,7 @@ namespace SimpleSignals.Vehicles
             // The name used is the signal ahead, unless the leading track is a block section or a
             // spawn point. In that case the block or section name is used. If there is no name, no
             // call is made.
-            if (signal != null && !this.on.Last.IsBlockSection && this.on.Last.TrackType != SimpleSignals.Infrastructure.Track.Type.SpawnPoint)
+            if (signal != null && !this.on.Last.IsBlockSection && this.on.Last.TrackType != Track.Type.SpawnPoint)
             {
                 text = signal.Description;
             }
@@ -984,7 +981,7 @@ namespace SimpleSignals.Vehicles
             converse.macros.Add("THISBOX", this.simulation.ThisBox);
             converse.macros.Add("TRACK", this.on.Last.FriendlyName);
             converse.OnResult += new SimpleSignals.Comm.CommConversation.CommConversationResult(this.c_OnResultDidLeaveCatenary);
-            converse.Call(this.simulation.TranslateTrackToPhone(this.On.Last, this.VehDirectionToSigDirection(this.CurrentDirection)), SimpleSignals.Comm.CommSystem.Transceivers.Track, SimpleSignals.Comm.CommSystem.Transceivers.Dispatcher);
+            converse.Call(this.simulation.TranslateTrackToPhone(this.On.Last, VehDirectionToSigDirection(this.CurrentDirection)), SimpleSignals.Comm.CommSystem.Transceivers.Track, SimpleSignals.Comm.CommSystem.Transceivers.Dispatcher);
         }
 
         private void c_OnResultDidLeaveCatenary(SimpleSignals.Comm.CommConversation.CommResult result)

@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
-using SimpleSignals.Multiplayer;
 using SimpleSignals.Infrastructure;
 using System.Windows.Forms;
 using SimpleSignals.UI;
-using SimpleSignals.Vehicle;
 using SimpleSignals.Vehicles;
 using SimpleSignals.Comm;
 using Common.Helpers;
 using SimpleSignals.MovementOrders;
 using System.Xml.Serialization;
-using SimpleSignals.UI.IWSDFs;
 using Common;
-using SimpleSignals.Runtime.ProjectiveSignals;
-using SimpleSignals.Utilities;
-using SimpleSignals.Runtime;
 
 namespace SimpleSignals.Vehicles
 {
@@ -780,7 +774,7 @@ namespace SimpleSignals.Vehicles
                     {
                         for (int i = 0; i < On.Count; i++)
                         {
-                            if (On[i].TrackType == Track.Type.Void)
+                            if (On[i].TrackType == Track.Type.Boundary)
                             {
                                 str = "< " + On[i].FriendlyName;
                                 LastUILocation = str;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Common.Simulation;
 using Common.Helpers;
 
 using SimpleSignals.Infrastructure;
@@ -20,9 +19,7 @@ namespace SimpleSignals.Vehicles
 
 		System.DateTime timeToTransferPreparedOrders = System.DateTime.MaxValue;
 		double CurrentTargetSpeedPerceived = -1;
-		System.DateTime timeToCallReadyForDeparture = System.DateTime.MaxValue;
 		bool departureApproved = true;
-		System.DateTime timeToBlowTrainWhistle = System.DateTime.MaxValue;
 		System.DateTime timeToCallAboutBeingStoppedforWrongSignalDirection = System.DateTime.MaxValue;
 		System.DateTime timeToCallAboutNocatenaryPower = System.DateTime.MaxValue;
 		System.DateTime failureTime = System.DateTime.MaxValue;
@@ -40,7 +37,7 @@ namespace SimpleSignals.Vehicles
 		{
 			this.simulation = simulation;
 			SpawnTime = simulation.timer.Now;
-			cw += simulation.consist_onStopOrStart;
+			onStopOrStart += simulation.consist_onStopOrStart;
 			Guid = System.Guid.NewGuid().ToString();
 			MaxTechAllowed = 0;
 			this.ID = ID;
@@ -847,18 +844,18 @@ namespace SimpleSignals.Vehicles
                 if (speed > 0 && value == 0)
                 {
                     speed = value;
-                    if (cw != null)
+                    if (onStopOrStart != null)
                     {
-                        cw(this);
+                        onStopOrStart(this);
                     }
                 }
 
                 if (speed == 0 && value > 0)
                 {
                     speed = value;
-                    if (cw != null)
+                    if (onStopOrStart != null)
                     {
-                        cw(this);
+                        onStopOrStart(this);
                     }
                 }
                 speed = value;

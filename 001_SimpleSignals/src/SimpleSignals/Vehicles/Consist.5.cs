@@ -53,7 +53,7 @@ namespace SimpleSignals.Vehicles
 								{
 									// Only ordinary track or an interior track that is a real
 									// platform can hold the reversal.
-									if (t.TrackType == Track.Type.Ordinary || (t.TrackType == Track.Type.Interior && t.IsRealPlatform))
+									if (t.TrackType == Track.Type.Boundary || (t.TrackType == Track.Type.Interior && t.IsRealPlatform))
 									{
 										if (this.Length + BLOCK_TOLERANCE <= t.Length)
 										{
@@ -111,7 +111,7 @@ namespace SimpleSignals.Vehicles
 									// next track.
 									if (this.Length + BLOCK_TOLERANCE < distance)
 									{
-										if (turnAroundEnd.TrackType == Track.Type.Ordinary || (turnAroundEnd.TrackType == Track.Type.Interior && turnAroundEnd.IsRealPlatform))
+										if (turnAroundEnd.TrackType == Track.Type.Boundary || (turnAroundEnd.TrackType == Track.Type.Interior && turnAroundEnd.IsRealPlatform))
 										{
 											break;
 										}
@@ -1143,7 +1143,7 @@ namespace SimpleSignals.Vehicles
 						}
 						else 
 						{
-							if (on.TrackType == Track.Type.Ordinary)
+							if (on.TrackType == Track.Type.Boundary)
 							{
 								Signal signalOnTrack = on.Signal(CurrentDirection);
 								if (signalOnTrack != null)
@@ -1190,7 +1190,7 @@ namespace SimpleSignals.Vehicles
 					}
 					else
 					{
-						if (on.TrackType == Track.Type.Ordinary)
+						if (on.TrackType == Track.Type.Boundary)
 						{
 							Signal signalOnTrack = on.Signal(CurrentDirection);
 							if (signalOnTrack != null)

@@ -7,8 +7,6 @@ using SimpleSignals.GamePlay;
 using SimpleSignals.Simulation;
 using SimpleSignals.Interlocking;
 using SimpleSignals.MovementOrders;
-using SimpleSignals.Timetable;
-using SimpleSignals.Vehicles.AI;
 
 using SalaryValues = SimpleSignals.GamePlay.Salary.SalaryValues;
 
@@ -126,7 +124,6 @@ namespace SimpleSignals.Vehicles
         private bool StackTrainHasReachedOfferPoint;
         
         private bool waitingToCallAboutBeingStopped; // used for unattended halts as in the USA
-        private DateTime timeToCallAboutBeingStopped;
         private DateTime timeAtWhichTrainStopped;
         private ConsistStopStartChange stopStartChanged;
         private OnOrdersChange ordersChanged;
@@ -862,9 +859,9 @@ namespace SimpleSignals.Vehicles
             // 1.5 m/s, which keeps slow creep from toggling the state back and forth.
             if (Speed == 0 && !WasStanding)
             {
-                if (stopStartChanged != null)
+                if (onStopOrStart != null)
                 {
-                    stopStartChanged.Invoke(this);
+                    onStopOrStart.Invoke(this);
                 }
                 WasStanding = true;
                 NeedsToExecuteDepartureProcedure = true; // To ensure any acceleration wait (microswitch issue/guard RETB checks) is executed
@@ -877,9 +874,9 @@ namespace SimpleSignals.Vehicles
 
             if (Speed > 1.5 && WasStanding)
             {
-                if (stopStartChanged != null)
+                if (onStopOrStart != null)
                 {
-                    stopStartChanged.Invoke(this);
+                    onStopOrStart.Invoke(this);
                 }
                 WasStanding = false;
                 NeedsToExecuteDepartureProcedure = false;
@@ -1383,7 +1380,7 @@ namespace SimpleSignals.Vehicles
                         {
                             Track check = temp[checker];
                             if (check.IsRealPlatform && check.Platform == PlatformConsistIsStandingAt 
-                            && check.TrackType == TrackType.NORMAL)
+                            && check.TrackType == Track.Type.Boundary)
                             {
                                 WillStop = true;
                             }

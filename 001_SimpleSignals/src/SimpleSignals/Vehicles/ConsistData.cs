@@ -1,15 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Common.Debug;
-using Common.Hardware.BrakeControllers;
-using Common.Hardware.Cabs;
-using Common.Physics;
-using Common.Script;
-using SimpleSignals.Constants;
 using SimpleSignals.Infrastructure;
 using SimpleSignals.Interlocking;
 using SimpleSignals.Simulation;
-using SimpleSignals.Vehicles.Implementation.OutsideTrain;
 using SimpleSignals.MovementOrders;
 
 namespace SimpleSignals.Vehicles
@@ -151,7 +145,7 @@ namespace SimpleSignals.Vehicles
                     }
                     // If the queue runs out first, or the track found is not a standard track, no
                     // marker is placed and the existing markers are kept.
-                    if (track == null || track.TrackType != Track.Type.StandardTrack)
+                    if (track == null || track.TrackType != Track.Type.Boundary)
                         break;
 
                     //this is the distance FROM THE START OF THE TRACK where we have to put the turnaround order
@@ -193,7 +187,7 @@ namespace SimpleSignals.Vehicles
         {
             try
             {
-                cw -= simulation.consist_onStopOrStart;
+                onStopOrStart -= simulation.consist_onStopOrStart;
             }
             catch { }
             if (simulation != null && simulation.schedule != null)
@@ -234,8 +228,8 @@ namespace SimpleSignals.Vehicles
 
         private bool DirectionEquals(SimpleSignals.Direction direction, Vehicles.Direction CurrentDirection)
         {
-            return ((direction == SimpleSignals.Direction.Left && CurrentDirection == Vehicles.Direction.Left) ||
-                    ((direction == SimpleSignals.Direction.Right && CurrentDirection == Vehicles.Direction.Right)));
+            return ((direction == SimpleSignals.Direction.Left && CurrentDirection == Direction.Left) ||
+                    ((direction == SimpleSignals.Direction.Right && CurrentDirection == Direction.Right)));
         }
         /// <summary>
         /// Neutral has no vehicle equivalent and throws.
@@ -243,19 +237,19 @@ namespace SimpleSignals.Vehicles
         public static Direction SigDirectionToVehDirection(SimpleSignals.Direction direction)
         {
             if (direction == SimpleSignals.Direction.Left)
-                return Vehicles.Direction.Left;
+                return Direction.Left;
             if (direction == SimpleSignals.Direction.Right)
-                return Vehicles.Direction.Right;
+                return Direction.Right;
             if (direction == SimpleSignals.Direction.Neutral)
                 throw new Exception("Cannot convert Neutral signal direction to vehicle direction.");
-            return Vehicles.Direction.Left; //shouldn't get here
+            return Direction.Left; //shouldn't get here
         }
 
         public static SimpleSignals.Direction VehDirectionToSigDirection(Vehicles.Direction direction)
         {
-            if (direction == Vehicles.Direction.Left)
+            if (direction == Direction.Left)
                 return SimpleSignals.Direction.Left;
-            if (direction == Vehicles.Direction.Right)
+            if (direction == Direction.Right)
                 return SimpleSignals.Direction.Right;
             return SimpleSignals.Direction.Left; //shouldn't get here
         }
@@ -337,7 +331,7 @@ namespace SimpleSignals.Vehicles
         {
             this.simulation = simulation;
 
-            cw += simulation.consist_onStopOrStart;
+            onStopOrStart += simulation.consist_onStopOrStart;
 
             this.Guid = data.guid;
             this.MaxTechAllowed = data.maxTechAllowed;

@@ -14,12 +14,6 @@ using SimpleSignals.Serialization;
 
 namespace SimpleSignals.Vehicles
 {
-    public delegate void UICoupleUncouple();
-    public delegate void OnMovementOrdersChange(Consist train);
-    public delegate void OnPushToNoteForm(Track track, List<ConsistList.StabledInfo> stabledTrains);
-    public delegate void OnConsistModeChange(string consistID, Mode mode);
-    public delegate void OnConsistSetStationDepart(string consistID, DateTime time);
-    public delegate void OnConsistDepartStarted(string consistID);
 
     [Serializable()]
     public class ConsistList
@@ -110,7 +104,7 @@ namespace SimpleSignals.Vehicles
         {
             // An unknown coupler on either end couples with anything except an end that has no
             // coupler.
-            if ( CoupleSiteLeft( left ).Coupler == RollingStock.CouplerType.Unknown || CoupleSiteRight( right ).Coupler == RollingStock.CouplerType.Unknown )
+            if ( CoupleSiteLeft( left ).Coupler == RollingStock.CouplerType.General || CoupleSiteRight( right ).Coupler == RollingStock.CouplerType.General )
             {
                 if ( CoupleSiteLeft( left ).Coupler == RollingStock.CouplerType.NoCoupler || CoupleSiteRight( right ).Coupler == RollingStock.CouplerType.NoCoupler )
                 {

@@ -6,7 +6,6 @@ using SimpleSignals.TimeTable;
 using SimpleSignals.GamePlay;
 using SimpleSignals.MovementOrders;
 
-using Common.InputManager;
 
 namespace SimpleSignals.Vehicles
 {
@@ -69,7 +68,8 @@ namespace SimpleSignals.Vehicles
         BrakeTesting,
         ChangingDirection,
         Uncoupling,
-        Departing
+        Departing,
+        Manual
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace Common.Helpers {
             return text;
         }
         
-        public static string TitleCase(string text) {
+        public static string TitleCase(this string text) {
             if (text == null) {
                 return null;
             }

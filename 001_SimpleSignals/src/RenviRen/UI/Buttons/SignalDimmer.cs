@@ -1,7 +1,7 @@
 using System.Drawing;
-using RenviRen.UI;
+using SimpleSignals.UI;
 
-namespace RenviRen.UI.Buttons
+namespace SimpleSignals.UI.Buttons
 {
     /// <summary>
     /// Represents clickable dimmer - relay - button object

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Drawing;
 using Common.Debug;
 using Common.Helpers;
-using Common.Settings;
 using Common;
 
 using System.Collections.Generic;
@@ -158,7 +157,7 @@ namespace SimpleSignals.UI.Buttons
 			// The constructor throws if trackTrigger or track is null; only trigger may be null.
 			// In that case the handlers below that read trigger are not safe to call.
 			this.trackTrigger.OnDeoccupy += new OnTrackOccupy(trackTrigger_OnDeoccupy);
-			track.OnOccupy +=new Common.OnTrackOccupy(track_OnOccupy);
+			track.OnOccupy +=new OnTrackOccupy(track_OnOccupy);
 			if(trigger != null)
 			{
 				trigger.OnProceed += new OnProceed(trigger_OnProceed);

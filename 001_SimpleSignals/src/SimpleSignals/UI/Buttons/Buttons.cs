@@ -1,10 +1,8 @@
-using Common.Drawing;
 using Common.Helpers;
 using System;
 using System.Windows.Forms;
 
 using SimpleSignals.Simulation;
-using Common.IntraSim;
 
 namespace SimpleSignals.UI.Buttons
 {

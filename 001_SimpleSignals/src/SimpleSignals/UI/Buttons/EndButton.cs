@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Resources;
-using SimpleSignals.Rendering;
 using Common.Helpers;
 using SimpleSignals.Serialization;
 
@@ -68,7 +67,7 @@ namespace SimpleSignals.UI.Buttons
 
         }
         /// <summary>
-        /// An orientation of Any is fixed once here at random, Top or Down with about equal odds,
+        /// An orientation of Any is fixed once here at random, Up or Down with about equal odds,
         /// so the label keeps one side for the button's lifetime.
         /// </summary>
         public EndButton(int number, string description, Point location, bool darkterritory, DangerLabel.OrientationType LabelOrientation, ResourceManager rm, XMLTree soundTree)
@@ -83,7 +82,7 @@ namespace SimpleSignals.UI.Buttons
             {
                 Random r = new Random();
                 int result = r.Next(1000);
-                this.LabelOrientation = (result > 500) ? DangerLabel.OrientationType.Top : DangerLabel.OrientationType.Down;
+                this.LabelOrientation = (result > 500) ? DangerLabel.OrientationType.Up : DangerLabel.OrientationType.Down;
             }
             DarkTerritory = darkterritory;
             //The end buttons can be pressed until disabled as a result of trigger events
@@ -230,7 +229,7 @@ namespace SimpleSignals.UI.Buttons
         internal Point LabelLocation(XMLTree dangerLabelTree)
         {
             // The offsets come from the danger label tree under keys named after the orientation,
-            // for example Top_X, and are added to the button location. Convert.ToInt32 throws if a
+            // for example Up_X, and are added to the button location. Convert.ToInt32 throws if a
             // value is not numeric.
             return new Point(Convert.ToInt32(dangerLabelTree.GetString(new object[] { "EndButton", LabelOrientation + "_X" })) + Location.X,
                 Convert.ToInt32(dangerLabelTree.GetString(new object[] { "EndButton", LabelOrientation + "_Y" })) + Location.Y);

@@ -1,20 +1,10 @@
 using System;
-using Common.Route;
 using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
-using SimpleSignals.Drawing;
 using System.Resources;
 using SimpleSignals.Simulation;
-using Common.Messages;
-using Helpers;
-using Common.Phys;
-using SimLib;
 using SimpleSignals.Serialization;
-using Common.Routes;
-using Common.Enums;
-using SimpleSignals.Drawing.SigShared;
-using CustomExceptions.SimpleSignals;
 using Common.Helpers;
 using Common;
 
