@@ -713,7 +713,7 @@ namespace Signals_Basic
                     }
                     catch (SimpleSignals.TimeTable.TimeTableException timetableException)
                     {
-                        if (timetableException.ExceptionType == SimpleSignals.TimeTable.TimeTableException.Type.PersistedTimeTableInvalidVersionOrDifferentTimetable)
+                        if (timetableException.ExceptionType == SimpleSignals.TimeTable.TimeTableException.Type.MetaTableError)
                         {
                             string msg = Loc.Get(2014, "Unable to Load Timetable:  The required timetable is either the wrong timetable, or is an incorrect version.");
                             string caption = Loc.Get(2016, "Timetable Error");
@@ -2970,7 +2970,7 @@ namespace Signals_Basic
                     sim.SevereEnd.title,
                     sim.SevereEnd.button,
                     sim.SevereEnd.message,
-                    Signals_Basic.Forms.FeedbackType.Severe);
+                    MajorFeedback.FeedbackType.Severe);
 
                 fw.TopMost = true;
                 fw.ShowInTaskbar = false;

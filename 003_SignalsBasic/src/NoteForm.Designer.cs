@@ -42,7 +42,7 @@ namespace Signals_Basic {
 			// 
 			// splitContainer
 			// 
-			this.splitContainer.ControlBorders = Common.Widgets.SuperSplitter.Borders.top;
+			this.splitContainer.ControlBorders = Common.Widgets.SuperSplitter.Borders.Top;
 			resources.ApplyResources(this.splitContainer, "splitContainer");
 			this.splitContainer.FixedPanel = System.Windows.Forms.FixedPanel.Panel2;
 			this.splitContainer.Name = "splitContainer";

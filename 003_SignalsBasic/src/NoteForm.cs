@@ -103,11 +103,11 @@ namespace Signals_Basic {
             string itemDetails = item.Train_Type + " " + item.Train_ID + " ";
 
             string propulsion;
-            SimpleSignals.Vehicles.Direction direction = SimpleSignals.Vehicles.Direction.normal;
-            // EntryPoint must resolve to a track. An inverted spawn direction requests the
-            // vehicles with inverted direction.
+            SimpleSignals.Vehicles.Direction direction = SimpleSignals.Vehicles.Direction.Right;
+            // EntryPoint must resolve to a track. A Left spawn direction requests the
+            // vehicles facing Left.
             SimpleSignals.Track entryPoint = simulation.TrackByDescription(item.EntryPoint);
-            if (entryPoint.SpawnDirection == SimpleSignals.Direction.inverted) direction = SimpleSignals.Vehicles.Direction.inverted;
+            if (entryPoint.SpawnDirection == SimpleSignals.Direction.Left) direction = SimpleSignals.Vehicles.Direction.Left;
             SimpleSignals.Vehicles.RollingStockList rollingStock = simulation.schedule.GetVehicles(item, direction);
             if (rollingStock.IsElectricTrain)
             {

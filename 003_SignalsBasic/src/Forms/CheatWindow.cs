@@ -721,7 +721,7 @@ namespace Signals_Basic.Forms
           builder.Append(c.On.Last.BlockSection.Description);
           builder.Append(")");
         }
-        else if (c.On.Last.TrackType == Track.Type.STACK)
+        else if (c.On.Last.TrackType == Track.Type.SpawnPoint)
         {
           builder.Append(c.On.Last.FriendlyName);
         }
@@ -790,9 +790,9 @@ namespace Signals_Basic.Forms
           status = builder.ToString();
         }
 
-        // && binds tighter than ||, so Idle alone shows Coasting whatever the traction, while
+        // && binds tighter than ||, so PowerlessCoasting alone shows Coasting whatever the traction, while
         // Coasting mode needs an electric train.
-        if (c.ConsistMode == Mode.Coasting && c.Vehicles.IsElectricTrain || c.ConsistMode == Mode.Idle)
+        if (c.ConsistMode == Mode.Coasting && c.Vehicles.IsElectricTrain || c.ConsistMode == Mode.PowerlessCoasting)
         {
           builder.Length = 0;
           builder.Append(this.Loc.Get(6, "Coasting"));
@@ -817,17 +817,17 @@ namespace Signals_Basic.Forms
           else
           {
             builder.Length = 0;
-            // The opening glyph goes before the text only when facing Forward, and the closing
-            // glyph goes after it only when facing Backward. The distance must be above 0 and at
+            // The opening glyph goes before the text only when facing Left, and the closing
+            // glyph goes after it only when facing Right. The distance must be above 0 and at
             // most 20.
-            if (c.CurrentDirection == Direction.Forward && c.DistanceToNextSignal <= 20 && c.DistanceToNextSignal > 0)
+            if (c.CurrentDirection == Direction.Left && c.DistanceToNextSignal <= 20 && c.DistanceToNextSignal > 0)
             {
               builder.Append(" o-[ ");
             }
 
             builder.Append(this.Loc.Get(9, "Stopped"));
 
-            if (c.CurrentDirection == Direction.Backward && c.DistanceToNextSignal <= 20 && c.DistanceToNextSignal > 0)
+            if (c.CurrentDirection == Direction.Right && c.DistanceToNextSignal <= 20 && c.DistanceToNextSignal > 0)
             {
               builder.Append(" ]-o");
             }
@@ -836,14 +836,14 @@ namespace Signals_Basic.Forms
           }
 
           // If the power has been removed from a train
-          if (c.ConsistMode == Mode.Hold && c.Vehicles.IsElectricTrain)
+          if (c.ConsistMode == Mode.NoPower && c.Vehicles.IsElectricTrain)
           {
             builder.Length = 0;
             builder.Append(this.Loc.Get(11110, "no power"));
             status = builder.ToString();
           }
 
-          if (c.ConsistMode == Mode.AcceleratingForDeparture)
+          if (c.ConsistMode == Mode.Departing)
           {
             builder.Length = 0;
             if (c.Vehicles.IsPassengerTrain())
@@ -901,7 +901,7 @@ namespace Signals_Basic.Forms
             }
           }
 
-          if (c.ConsistMode == Mode.ReleaseBrakes)
+          if (c.ConsistMode == Mode.ReleasingBrakes)
           {
             builder.Length = 0;
             builder.Append(this.Loc.Get(22, "Releasing Brakes"));
@@ -911,28 +911,28 @@ namespace Signals_Basic.Forms
           // In-game actions
           if (c.TimeOut > this.simulation.timer.Now)
           {
-            if (c.ConsistMode == Mode.BrakeTest)
+            if (c.ConsistMode == Mode.BrakeTesting)
             {
               builder.Length = 0;
               builder.Append(this.Loc.Get(100080, "Brake Test"));
               status = builder.ToString();
             }
 
-            if (c.ConsistMode == Mode.ChangeDirection)
+            if (c.ConsistMode == Mode.ChangingDirection)
             {
               builder.Length = 0;
               builder.Append(this.Loc.Get(100081, "Changing Direction"));
               status = builder.ToString();
             }
 
-            if (c.ConsistMode == Mode.ChangeCab)
+            if (c.ConsistMode == Mode.SwitchingCab)
             {
               builder.Length = 0;
               builder.Append(this.Loc.Get(100082, "Switching Cab"));
               status = builder.ToString();
             }
 
-            if (c.ConsistMode == Mode.UncoupleAndMoveClear)
+            if (c.ConsistMode == Mode.Uncoupling)
             {
               builder.Length = 0;
               builder.Append(this.Loc.Get(100083, "Uncoupling"));
@@ -973,7 +973,7 @@ namespace Signals_Basic.Forms
           }
           else
           {
-            if (c.ConsistMode == Mode.ReleaseBrakes)
+            if (c.ConsistMode == Mode.ReleasingBrakes)
             {
               builder.Length = 0;
               builder.Append(this.Loc.Get(22, "Releasing Brakes"));
@@ -982,11 +982,11 @@ namespace Signals_Basic.Forms
           }
         }
 
-        // The arrow shows travel direction, Backward as "->>" and Forward as "<<-". A train on a
-        // stack track with a spawn stack on that side reads shunting instead of its status.
-        if (c.CurrentDirection == Direction.Backward)
+        // The arrow shows travel direction, Right as "->>" and Left as "<<-". A train on a
+        // spawn point track with a spawn stack on that side reads shunting instead of its status.
+        if (c.CurrentDirection == Direction.Right)
         {
-          if (c.On.First.TrackType == Track.Type.STACK && c.On.First.SpawnStackRight != null)
+          if (c.On.First.TrackType == Track.Type.SpawnPoint && c.On.First.SpawnStackRight != null)
           {
             itm.SubItems.Add(this.Loc.Get(100077, "shunting"));
           }
@@ -997,7 +997,7 @@ namespace Signals_Basic.Forms
         }
         else
         {
-          if (c.On.First.TrackType == Track.Type.STACK && c.On.First.SpawnStackLeft != null)
+          if (c.On.First.TrackType == Track.Type.SpawnPoint && c.On.First.SpawnStackLeft != null)
           {
             itm.SubItems.Add(this.Loc.Get(100077, "shunting"));
           }
@@ -1188,7 +1188,7 @@ namespace Signals_Basic.Forms
 
       // Column 2 is the type column. The icon sits 3 px in and the text is pushed to 15 px to
       // clear it.
-      if (e.ColumnIndex == 2 && this.simulation.schedule.GetVehicles(time, Direction.Backward).IsElectricTrain)
+      if (e.ColumnIndex == 2 && this.simulation.schedule.GetVehicles(time, Direction.Left).IsElectricTrain)
       {
         e.Graphics.DrawImage(this.CAT_IMAGE, new Point(e.Bounds.X + 3, e.Bounds.Y));
       }
@@ -1357,11 +1357,11 @@ namespace Signals_Basic.Forms
 
           TimeTableItem tti = (TimeTableItem)tag[2];
           Track track = this.simulation.TrackByDescription(tti.EntryPoint);
-          Direction direction = Direction.Forward;
+          Direction direction = Direction.Right;
           // Vehicles are ordered for the direction the entry track spawns in.
-          if (track.SpawnDirection == SimpleSignals.Direction.Backward)
+          if (track.SpawnDirection == SimpleSignals.Direction.Left)
           {
-            direction = Direction.Backward;
+            direction = Direction.Left;
           }
 
           RollingStockList rsl = this.simulation.schedule.GetVehicles(tti, direction);

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using SimpleSignals;
 using SimpleSignals.Simulation;
 using SimpleSignals.Vehicles;
+using Direction = SimpleSignals.Vehicles.Direction;
 using SimpleSignals.Infrastructure;
 using System.Drawing.Drawing2D;
 using System.Drawing.Text;

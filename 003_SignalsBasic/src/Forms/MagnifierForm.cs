@@ -273,7 +273,7 @@ namespace Signals_Basic.Forms
                 {
                     foreach (AnnounceButton announceButton in simulation.announcebuttons)
                     {
-                        if (announceButton.State == AnnounceButton.AnnounceButtonState.On || (announceButton.State == AnnounceButton.AnnounceButtonState.OverrideOn))
+                        if (announceButton.State == AnnounceButton.AnnounceButtonState.Announce || (announceButton.State == AnnounceButton.AnnounceButtonState.Lit))
                         {
                             DrawAnnounceLight(CalculateAnnounceTopLeft(CalculatePoint(announceButton.Location)), announceSize, g);
                         }
@@ -286,23 +286,23 @@ namespace Signals_Basic.Forms
                 {
                     foreach (Signal signal in simulation.signals)
                     {
-                        // NoLights and Restricting draw nothing, and so does any aspect not tested
+                        // Normal and TurnedDown draw nothing, and so does any aspect not tested
                         // below. Unlike tracks, signals at coordinate 0 are still drawn.
-                        if ((signal.SignalAspect != Signal.VisualAspect.NoLights) && (signal.SignalAspect != Signal.VisualAspect.Restricting))
+                        if ((signal.SignalAspect != Signal.VisualAspect.Normal) && (signal.SignalAspect != Signal.VisualAspect.TurnedDown))
                         {
                             if (signal.Location.X >= 0 && signal.Location.Y >= 0)
                             {
-                                if (((signal.SignalAspect == Signal.VisualAspect.StopAndProceed)
-                                    || (signal.SignalAspect == Signal.VisualAspect.StopAndProceedCALLON))
-                                    || (signal.SignalAspect == Signal.VisualAspect.Searching))
+                                if (((signal.SignalAspect == Signal.VisualAspect.Activated)
+                                    || (signal.SignalAspect == Signal.VisualAspect.TurnedUpActivated))
+                                    || (signal.SignalAspect == Signal.VisualAspect.TurnedDownActivated))
                                 {
                                     DrawSignalLight(CalculateSignalTopLeft(CalculatePoint(signal.Location)), signalSize, g, Color.Red);
                                 }
-                                if ((signal.SignalAspect == Signal.VisualAspect.Proceed) || (signal.SignalAspect == Signal.VisualAspect.RestrictingProceed))
+                                if ((signal.SignalAspect == Signal.VisualAspect.Proceed) || (signal.SignalAspect == Signal.VisualAspect.TurnedDownProceed))
                                 {
                                     DrawSignalLight(CalculateSignalTopLeft(CalculatePoint(signal.Location)), signalSize, g, Color.FromArgb(0x10, 0xea, 0x10));
                                 }
-                                if (signal.SignalAspect == Signal.VisualAspect.ShortApproachProceed)
+                                if (signal.SignalAspect == Signal.VisualAspect.TurnedUpProceed)
                                 {
                                     // Flashing alternates between the two greens according to
                                     // simulation.flop, one shade per Copy.

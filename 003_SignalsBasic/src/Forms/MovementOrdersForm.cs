@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using SimpleSignals;
 using SimpleSignals.MovementOrders;
 using SimpleSignals.Vehicles;
+using Direction = SimpleSignals.Vehicles.Direction;
 using SimpleSignals.Simulation;
 using SimpleSignals.UI;
 using System.Drawing;
@@ -17,7 +18,7 @@ namespace Signals_Basic.Forms
     public partial class MovementOrdersForm : Form
     {
         /// <summary>
-        /// Arrows written into order phrases: Backward gives LEFTARROW and Forward gives
+        /// Arrows written into order phrases: Left gives LEFTARROW and Right gives
         /// RIGHTARROW, matching the dir_left and dir_right images on the direction buttons.
         /// </summary>
         const string LEFTARROW = "<--";
@@ -482,7 +483,7 @@ namespace Signals_Basic.Forms
         }
 
         /// <summary>
-        /// The Tag holds the Direction and the image follows it: Backward shows dir_left, Forward
+        /// The Tag holds the Direction and the image follows it: Left shows dir_left, Right
         /// shows dir_right. Each click flips both.
         /// </summary>
         private void directionButton_Click(object sender, EventArgs e)
@@ -490,14 +491,14 @@ namespace Signals_Basic.Forms
             Button button = sender as Button;
 
             Direction dir = (Direction)button.Tag;
-            if (dir.Equals(Direction.Backward))
+            if (dir.Equals(Direction.Left))
             {
-                button.Tag = Direction.Forward;
+                button.Tag = Direction.Right;
                 button.Image = Signals_Basic.Properties.Resources.dir_right;
             }
             else
             {
-                button.Tag = Direction.Backward;
+                button.Tag = Direction.Left;
                 button.Image = Signals_Basic.Properties.Resources.dir_left;
             }
             RunValidityCheck();
@@ -895,15 +896,15 @@ namespace Signals_Basic.Forms
                     // Tag is set again in the branches below, so it always holds a Direction that
                     // matches the image.
                     directionButtonLeft.Tag = order.DirectionLeft;
-                    if (order.DirectionLeft == Direction.Backward)
+                    if (order.DirectionLeft == Direction.Left)
                     {
                         directionButtonLeft.Image = Signals_Basic.Properties.Resources.dir_left;
-                        directionButtonLeft.Tag = Direction.Backward;
+                        directionButtonLeft.Tag = Direction.Left;
                     }
                     else
                     {
                         directionButtonLeft.Image = Signals_Basic.Properties.Resources.dir_right;
-                        directionButtonLeft.Tag = Direction.Forward;
+                        directionButtonLeft.Tag = Direction.Right;
                     }
                     directionButtonLeft.Padding = Padding.Empty;
                     directionButtonLeft.Click += new EventHandler(directionButton_Click);
@@ -918,15 +919,15 @@ namespace Signals_Basic.Forms
                     directionButtonRight.Name = "DIRECTIONRIGHT";
                     directionButtonRight.UseVisualStyleBackColor = true;
                     directionButtonRight.Tag = order.DirectionRight;
-                    if (order.DirectionRight == Direction.Backward)
+                    if (order.DirectionRight == Direction.Left)
                     {
                         directionButtonRight.Image = Signals_Basic.Properties.Resources.dir_left;
-                        directionButtonRight.Tag = Direction.Backward;
+                        directionButtonRight.Tag = Direction.Left;
                     }
                     else
                     {
                         directionButtonRight.Image = Signals_Basic.Properties.Resources.dir_right;
-                        directionButtonRight.Tag = Direction.Forward;
+                        directionButtonRight.Tag = Direction.Right;
                     }
                     directionButtonRight.Padding = Padding.Empty;
                     directionButtonRight.Click += new EventHandler(directionButton_Click);
@@ -947,7 +948,7 @@ namespace Signals_Basic.Forms
 
         /// <summary>
         /// Turns the zero-based coupling index into the one-based numbers of the vehicles on either
-        /// side of it. Index 2 gives 3 and 4, shown as "3 - 4" when the consist runs Backward and
+        /// side of it. Index 2 gives 3 and 4, shown as "3 - 4" when the consist runs Left and
         /// "4 - 3" otherwise. A consist with fewer than two vehicles gets " ??? - ??? ".
         /// </summary>
         private static string ComputeUncoupleIndices(Consist CurrentCons, int uncoupleIndex)
@@ -957,7 +958,7 @@ namespace Signals_Basic.Forms
             {
                 int indexRight = uncoupleIndex + 1;
                 indexRight++; uncoupleIndex++;
-                if (CurrentCons.CurrentDirection == Direction.Backward)
+                if (CurrentCons.CurrentDirection == Direction.Left)
                 {
                     indices = "" + uncoupleIndex + " - " + indexRight;
                 }
@@ -971,14 +972,14 @@ namespace Signals_Basic.Forms
         }
 
         /// <summary>
-        /// Returns the vehicle on the left of the split. Forward reads Vehicles[index + 1].
-        /// Backward counts from the far end, Vehicles[CarCount - index - 1]. With five vehicles and
-        /// index 2 that is Vehicles[3] for Forward and Vehicles[2] for Backward. Together with the
+        /// Returns the vehicle on the left of the split. Right reads Vehicles[index + 1].
+        /// Left counts from the far end, Vehicles[CarCount - index - 1]. With five vehicles and
+        /// index 2 that is Vehicles[3] for Right and Vehicles[2] for Left. Together with the
         /// right-hand lookup, index must lie in 0 .. CarCount - 2.
         /// </summary>
         private static string ComputeUncoupleLeftVehicle(Consist CurrentCons, int uncoupleIndex)
         {
-            if (CurrentCons.CurrentDirection == Direction.Forward)
+            if (CurrentCons.CurrentDirection == Direction.Right)
             {
                 return CurrentCons.Vehicles[uncoupleIndex + 1].Description;
             }
@@ -989,13 +990,13 @@ namespace Signals_Basic.Forms
         }
 
         /// <summary>
-        /// Returns the vehicle on the right of the split: Vehicles[index] for Forward,
-        /// Vehicles[CarCount - index - 2] for Backward. With five vehicles and index 2 that is
+        /// Returns the vehicle on the right of the split: Vehicles[index] for Right,
+        /// Vehicles[CarCount - index - 2] for Left. With five vehicles and index 2 that is
         /// Vehicles[2] and Vehicles[1].
         /// </summary>
         private static string ComputeUncoupleRightVehicle(Consist CurrentCons, int uncoupleIndex)
         {
-            if (CurrentCons.CurrentDirection == Direction.Forward)
+            if (CurrentCons.CurrentDirection == Direction.Right)
             {
                 return CurrentCons.Vehicles[uncoupleIndex].Description;
             }
@@ -1090,7 +1091,7 @@ namespace Signals_Basic.Forms
                     directionButton.Name = "DIRECTION";
                     directionButton.UseVisualStyleBackColor = true;
                     directionButton.Tag = order.Direction;
-                    if (order.Direction == Direction.Backward)
+                    if (order.Direction == Direction.Left)
                     {
                         directionButton.Image = Signals_Basic.Properties.Resources.dir_left;
                     }
@@ -1429,7 +1430,7 @@ namespace Signals_Basic.Forms
                 if (String.IsNullOrEmpty(iDRight)) valid = false;
             }
 
-            // Forward is shown as a right arrow and Backward as a left one. This rejects the pair
+            // Right is shown as a right arrow and Left as a left one. This rejects the pair
             // → ←, with the left half heading right and the right half heading left. Every other
             // pair is accepted.
             if (valid && orderSentence.Controls.ContainsKey("DIRECTIONLEFT") &&
@@ -1439,7 +1440,7 @@ namespace Signals_Basic.Forms
                 Button directionRight = (Button)orderSentence.Controls["DIRECTIONRIGHT"];
                 Direction dirLeft = (Direction)directionLeft.Tag;
                 Direction dirRight = (Direction)directionRight.Tag;
-                if (dirLeft == Direction.Forward && dirRight == Direction.Backward)
+                if (dirLeft == Direction.Right && dirRight == Direction.Left)
                 {
                     valid = false;
                 }
@@ -1856,7 +1857,7 @@ namespace Signals_Basic.Forms
                 }
                 if (item == "DIRECTION")
                 {
-                    if (coupleOrder.Direction == Direction.Backward)
+                    if (coupleOrder.Direction == Direction.Left)
                     {
                         sb.Append(" " + LEFTARROW + " ");
                     }
@@ -1898,7 +1899,7 @@ namespace Signals_Basic.Forms
                 }
                 if (item == "DIRECTIONLEFT")
                 {
-                    if (uncoupleOrder.DirectionLeft == Direction.Backward)
+                    if (uncoupleOrder.DirectionLeft == Direction.Left)
                     {
                         sb.Append(" " + LEFTARROW + " ");
                     }
@@ -1910,7 +1911,7 @@ namespace Signals_Basic.Forms
                 }
                 if (item == "DIRECTIONRIGHT")
                 {
-                    if (uncoupleOrder.DirectionRight == Direction.Backward)
+                    if (uncoupleOrder.DirectionRight == Direction.Left)
                     {
                         sb.Append(" " + LEFTARROW + " ");
                     }
@@ -2131,7 +2132,7 @@ namespace Signals_Basic.Forms
         private void coupleToolStripMenuItem_Click(object sender, EventArgs e)
         {
             EditOrderType = EditType.Couple;
-            coupleAdded = new CoupleOrder(Int32.MinValue, "", Int32.MinValue, "", "", "", "", Direction.Backward, false, false, -1);
+            coupleAdded = new CoupleOrder(Int32.MinValue, "", Int32.MinValue, "", "", "", "", Direction.Left, false, false, -1);
             coupleAdded.UserCreated = true;
             // Falls back to the current list's consist when the prepared list has none yet.
             Consist variantConsist = (Consist)preparedList.Tag;
@@ -2148,7 +2149,7 @@ namespace Signals_Basic.Forms
         {
             EditOrderType = EditType.Uncouple;
             uncoupleAdded = new UncoupleOrder(Int32.MinValue, "", Int32.MinValue, "", "", "", "",
-                0, Direction.Backward, Direction.Backward, -1, -1, false, false, -1);
+                0, Direction.Left, Direction.Left, -1, -1, false, false, -1);
             uncoupleAdded.UserCreated = true;
             this.ShowUncouple(uncoupleAdded,
                 _sim.movementOrderTemplates[MovementOrder.Kind.Uncouple][Variant(CurrentConsist,

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 
 using SimpleSignals;
 using SimpleSignals.Vehicles;
+using Direction = SimpleSignals.Vehicles.Direction;
 using SimpleSignals.Simulation;
 
 namespace Signals_Basic.Forms
@@ -93,7 +94,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
     private int originalIndex;
     /// <summary>
     /// Both indices count couplings as OriginalPoint does. When the list's reference direction is
-    /// Forwards, that count runs from the other end of the list.
+    /// Left, that count runs from the other end of the list.
     /// </summary>
     private int selectedIndex;
 
@@ -174,7 +175,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
             // Every drawing and sizing call goes through this property. Direction must therefore
             // be set before anything is drawn, and must not change afterwards, or later calls land
             // on the other picture box.
-            if (Direction == Direction.Forwards)
+            if (Direction == Direction.Left)
             {
                 return leftConsistPictureBox;
             }
@@ -367,7 +368,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
     {
         SetArrows();
 
-        if (Direction == Direction.Reverse)
+        if (Direction == Direction.Right)
         {
             leftScrollWindow.Visible = false;
             rightScrollWindow.Visible = true;
@@ -412,7 +413,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
         // Create a new bitmap as the image
         ConsistPictureBox.Image = new Bitmap(ConsistPictureBox.Width, ConsistPictureBox.Height);
 
-        if (Direction == Direction.Reverse)
+        if (Direction == Direction.Right)
         {
             // The picture box is right-aligned in its window, and AutoScrollMinSize lets the
             // window scroll back over the part that overflows to the left.
@@ -540,9 +541,9 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
 
         int vehicleNumber = i;
 
-        if (vehicles.ReferenceDirection == Direction.Forwards)
+        if (vehicles.ReferenceDirection == Direction.Left)
         {
-            // With a Forwards reference direction the numbering runs the other way. For 5
+            // With a Left reference direction the numbering runs the other way. For 5
             // vehicles, index 4 (drawn at x = 0) shows as 1 and index 0 shows as 5. Otherwise
             // index i shows as i + 1.
             vehicleNumber = vehicles.CarCount - i - 1;
@@ -646,7 +647,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
     /// </summary>
     private void SetArrows()
     {
-        if (Direction == Direction.Forwards)
+        if (Direction == Direction.Left)
         {
             leftArrow.Visible = true;
             rightArrow.Visible = false;
@@ -905,9 +906,9 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
 
         int rightIndex = hovered + 1;
 
-        // With a Forwards reference direction, coupling k lies between keys CarCount - k - 1 and
+        // With a Left reference direction, coupling k lies between keys CarCount - k - 1 and
         // CarCount - k - 2. For 5 vehicles, k = 0 gives keys 4 and 3, the two leftmost.
-        if (vehicles.ReferenceDirection == Direction.Forwards)
+        if (vehicles.ReferenceDirection == Direction.Left)
         {
             leftIndex = vehicles.CarCount - hovered - 1;
             rightIndex = vehicles.CarCount - hovered - 2;
@@ -923,7 +924,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
         // Both branches take the point halfway between the Right edge of one rectangle and the
         // Left edge of the other, less half the arrow width. Direction only decides which
         // rectangle supplies which edge.
-        if (Direction == Direction.Forwards)
+        if (Direction == Direction.Left)
         {
             x = leftRectangle.Right + ((float) (rightRectangle.Left - leftRectangle.Right) / (float) 2) - (ORIGINAL_ARROW_WIDTH / 2);
         }
@@ -1016,7 +1017,7 @@ public partial class UncoupleSelectionForm : System.Windows.Forms.Form
     {
         if (HoveredIndex >= 0)
         {
-            if (vehicles.ReferenceDirection == Direction.Forwards)
+            if (vehicles.ReferenceDirection == Direction.Left)
             {
                 // This converts a dictionary key into OriginalPoint's numbering. For 5 vehicles,
                 // hover 1 gives 5 - 1 - 2 = 2, and OriginalPoint maps 2 back to keys 2 and 1, the
