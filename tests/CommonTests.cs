@@ -4,6 +4,9 @@ using Common.Helpers;
 using Common.Parsing;
 using Xunit;
 
+// The tests share the program's settings file and Windows Forms, which run one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     public class CommonTests

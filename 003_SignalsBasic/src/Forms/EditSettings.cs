@@ -75,6 +75,12 @@ namespace Signals_Basic.Forms
         /// </summary>
         void InitForm(bool showLanguage)
         {
+            // Mono's TreeNode deserialization drops Name; the form's resources repeat it in Tag.
+            foreach (TreeNode node in settingsTree.Nodes)
+            {
+                node.Name = node.Tag as string;
+                foreach (TreeNode child in node.Nodes) child.Name = child.Tag as string;
+            }
             Width = 800;
             Height = 440;
             StartPosition = FormStartPosition.Manual;

@@ -99,8 +99,8 @@ namespace SimpleSignals.Interlocking {
 
                         // Setting the flag by OR with its own value keeps an earlier failure. The
                         // block must allow running toward the signal's direction, either alone or
-                        // as Both.
-                        if (lastTrack.sectionLeft.DirectionFlag == Direction.Left || lastTrack.sectionLeft.DirectionFlag == Direction.Both)
+                        // as neutral.
+                        if (lastTrack.sectionLeft.DirectionFlag == Direction.Left || lastTrack.sectionLeft.DirectionFlag == Direction.Neutral)
                             result.autoblocksectionProblem = false | result.autoblocksectionProblem;
                         else {
                             result.autoblocksectionProblem = true;
@@ -120,7 +120,7 @@ namespace SimpleSignals.Interlocking {
                 else {
                     if (lastTrack.sectionRight != null) {
                         route.AutomaticBlockSection = lastTrack.sectionRight;
-                        if (route.AutomaticBlockSection.DirectionFlag == Direction.Right || route.AutomaticBlockSection.DirectionFlag == Direction.Both)
+                        if (route.AutomaticBlockSection.DirectionFlag == Direction.Right || route.AutomaticBlockSection.DirectionFlag == Direction.Neutral)
                             result.autoblocksectionProblem = false | result.autoblocksectionProblem;
                         else {
                             result.autoblocksectionProblem = true;
@@ -193,11 +193,11 @@ namespace SimpleSignals.Interlocking {
             #region Check for conflicts with routes set in the opposite direction
 
             // The loop stops at the first track whose cascade runs against the route. Tracks that
-            // cascade in the route's direction or in Both are not conflicts.
+            // cascade in the route's direction or in neither are not conflicts.
             for (int h = 0; h < route.Items.Length; h++) {
                 RouteItem ritem = route.Items[h];
                 if (ritem.AsObject is Track) {
-                    if (ritem.AsTrack.CascadeDirection == route.StartSignal.SignalDirection || ritem.AsTrack.CascadeDirection == Direction.Both)
+                    if (ritem.AsTrack.CascadeDirection == route.StartSignal.SignalDirection || ritem.AsTrack.CascadeDirection == Direction.Neutral)
                         result.oppositeMovement = false;
                     else {
 

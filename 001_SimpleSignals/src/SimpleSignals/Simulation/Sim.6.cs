@@ -963,9 +963,9 @@ namespace SimpleSignals.Simulation
             else
             {
                 string colour = "Off";
-                // Without symmetry, the right-hand light shows Green for direction Right or Any
+                // Without symmetry, the right-hand light shows Green for direction Right or Neutral
                 // and Off otherwise, drawn at the left location.
-                if (section.DirectionFlag == Direction.Right || section.DirectionFlag == Direction.Both)
+                if (section.DirectionFlag == Direction.Right || section.DirectionFlag == Direction.Neutral)
                 {
                     colour = "Green";
                 }

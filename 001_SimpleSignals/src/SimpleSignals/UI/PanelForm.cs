@@ -33,6 +33,9 @@ namespace SimpleSignals.UI
 
             // The form starts hidden; showing it is left to the caller.
             this.Visible = false;
+            // The panel joins its parent window before the sounds take its handle.
+            if (parent != null && parent.IsMdiContainer)
+                this.MdiParent = parent;
 
             this.console = console;
         }

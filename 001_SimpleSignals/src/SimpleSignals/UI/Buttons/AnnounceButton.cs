@@ -294,7 +294,7 @@ namespace SimpleSignals.UI.Buttons
 			{
 				if(this.StateInternal == InternalState.NormalState)
 				{
-					if(this.Direction == Direction.Both || this.Direction == (sender as Track).BlockSection.DirectionFlag)
+					if(this.Direction == Direction.Neutral || this.Direction == (sender as Track).BlockSection.DirectionFlag)
 					{
 						this.announcements.Enqueue(new Announcement());
 						// Always true here; the check repeats the one above.
